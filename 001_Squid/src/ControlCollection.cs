@@ -1,0 +1,58 @@
+using System;
+using System.Collections.ObjectModel;
+
+namespace Squid
+{
+    /// <summary>
+    /// A container's children, in drawing order (the last is on top). Adding a control takes it
+    /// out of its old parent and makes the owner its Parent; removing it clears its Parent.
+    /// </summary>
+    public class ControlCollection : Collection<Control>
+    {
+        private readonly Control owner;
+
+        public ControlCollection(Control owner)
+        {
+            this.owner = owner;
+        }
+
+        protected override void InsertItem(int index, Control item)
+        {
+            if (item.Parent != null)
+            {
+                item.Parent = null;
+            }
+
+            base.InsertItem(Math.Min(index, Count), item);
+            item.parent = owner;
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            this[index].parent = null;
+            base.RemoveItem(index);
+        }
+
+        protected override void SetItem(int index, Control item)
+        {
+            if (item.Parent != null)
+            {
+                item.Parent = null;
+            }
+
+            this[index].parent = null;
+            base.SetItem(index, item);
+            item.parent = owner;
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (Control control in this)
+            {
+                control.parent = null;
+            }
+
+            base.ClearItems();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Squid
+{
+    /// <summary>
+    /// A font loaded through LoadFontDelegate.
+    /// </summary>
+    public class SquidFont
+    {
+    }
+}

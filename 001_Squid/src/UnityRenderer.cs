@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Squid
+{
+    /// <summary>
+    /// Draws through UnityEngine.GUI, in the coordinates of the GUI pass (the editor window's
+    /// while SpriteBatch.EditorMode is set).
+    /// </summary>
+    public class UnityRenderer : ISquidRenderer
+    {
+        private readonly Dictionary<string, Texture2D> textures = new Dictionary<string, Texture2D>();
+
+        /// <summary>
+        /// The texture loaded from Resources under the name, kept once found; null for an empty
+        /// or unknown name.
+        /// </summary>
+        public Texture2D FindTexture(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                return null;
+            }
+
+            Texture2D texture;
+            if (!textures.TryGetValue(name, out texture))
+            {
+                texture = Resources.Load(name) as Texture2D;
+                if (texture != null)
+                {
+                    textures.Add(name, texture);
+                }
+            }
+
+            return texture;
+        }
+
+        public void DrawTexture(string texture, int x, int y, int width, int height, UVCoords uv, int color)
+        {
+            Texture2D found = FindTexture(texture);
+            if (found == null)
+            {
+                found = Texture2D.whiteTexture;
+            }
+
+            Color old = GUI.color;
+            GUI.color = ToColor(color);
+            GUI.DrawTextureWithTexCoords(new Rect(x, y, width, height), found, new Rect(uv.U1, uv.V1, uv.U2 - uv.U1, uv.V2 - uv.V1));
+            GUI.color = old;
+        }
+
+        public void DrawText(string text, int x, int y, int width, int height, int color)
+        {
+            Color old = GUI.color;
+            GUI.color = ToColor(color);
+            GUI.Label(new Rect(x, y, width, height), text);
+            GUI.color = old;
+        }
+
+        private static Color ToColor(int color)
+        {
+            int r, g, b, a;
+            ColorInt.FromRGBA(color, out r, out g, out b, out a);
+            return new Color(r / 255f, g / 255f, b / 255f, a / 255f);
+        }
+    }
+}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace Squid
@@ -14,6 +15,15 @@ namespace Squid
         public ControlCollection(Control owner)
         {
             this.owner = owner;
+        }
+
+        /// <summary>
+        /// Walks a copy, so that controls can be added, moved or removed during the walk: the
+        /// outline selects inside its walk, which brings the transform tool to the front.
+        /// </summary>
+        public new List<Control>.Enumerator GetEnumerator()
+        {
+            return new List<Control>(this).GetEnumerator();
         }
 
         protected override void InsertItem(int index, Control item)

@@ -738,7 +738,9 @@ namespace Squid.Editor
                 SelectedLayout.Desktop.Update();
             }
 
-            if (GuiHost.MouseButton(0) == ButtonState.Released)
+            // The button state moves only on Repaint, so the release is handled on that pass alone;
+            // the passes until the next Repaint would otherwise toggle a Ctrl-click back.
+            if (eventType == EventType.Repaint && GuiHost.MouseButton(0) == ButtonState.Released)
             {
                 SelectionRect.Parent = null;
 

@@ -105,11 +105,18 @@ namespace Squid.Editor
 
         /// <summary>
         /// Fits the frame around the screen bounds of the selection and places the handles on it.
+        /// With nothing selected the frame and its handles shrink to nothing, so that they are
+        /// neither drawn nor picked.
         /// </summary>
         public void UpdateSelection()
         {
             if (SquidEditor.Selection.Count == 0)
             {
+                Size = new Point(0, 0);
+                foreach (Control handle in GetElements())
+                {
+                    Place(handle, 0, 0, 0, 0);
+                }
                 return;
             }
 
@@ -156,6 +163,10 @@ namespace Squid.Editor
 
         protected override void DrawControl()
         {
+            if (Size.x == 0 && Size.y == 0)
+            {
+                return;
+            }
             SelectionRect.DrawOutline(Location, Size, FrameColor);
             foreach (Control handle in new Control[] { Left, Top, Right, Bottom, TopLeft, TopRight, BottomLeft, BottomRight })
             {

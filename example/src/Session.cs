@@ -30,8 +30,6 @@ namespace Squid.Example
         public Session(TextWriter output)
         {
             this.output = output;
-            // The editor assembly is loaded up front, so its menu items and custom editors are found.
-            typeof(Squid.Editor.SquidEditor).Assembly.GetTypes();
         }
 
         /// <summary>
@@ -226,30 +224,27 @@ namespace Squid.Example
         }
 
         /// <summary>
-        /// Runs the menu item at the path, its shortcut left out; a validator that says no
-        /// disables it.
+        /// Runs the editor extension's menu item at the path, its shortcut left out; a validator
+        /// that says no disables it.
         /// </summary>
         private void RunMenu(string path)
         {
             MethodInfo action = null, validator = null;
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (Type type in typeof(Squid.Editor.SquidEditor).Assembly.GetTypes())
             {
-                foreach (Type type in assembly.GetTypes())
+                foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    foreach (MenuItem item in method.GetCustomAttributes(typeof(MenuItem), false))
                     {
-                        foreach (MenuItem item in method.GetCustomAttributes(typeof(MenuItem), false))
+                        if (Regex.Replace(item.menuItem, " [%#&_][^ ]*$", "") == path)
                         {
-                            if (Regex.Replace(item.menuItem, " [%#&_][^ ]*$", "") == path)
+                            if (item.validate)
                             {
-                                if (item.validate)
-                                {
-                                    validator = method;
-                                }
-                                else
-                                {
-                                    action = method;
-                                }
+                                validator = method;
+                            }
+                            else
+                            {
+                                action = method;
                             }
                         }
                     }

@@ -71,9 +71,9 @@ public static class EditorGUILayout
 
     public static float FloatField(string label, float value) => EditorHost.Field(label, value, EditorHost.Float);
 
-    public static float Slider(float value, float leftValue, float rightValue) => Slider(null, value, leftValue, rightValue);
+    public static float Slider(float value, float min, float max) => Slider(null, value, min, max);
 
-    public static float Slider(string label, float value, float leftValue, float rightValue) => EditorHost.Field(label, value, EditorHost.Float);
+    public static float Slider(string label, float value, float min, float max) => EditorHost.Field(label, value, EditorHost.Float);
 
     public static Color ColorField(Color value) => ColorField(null, value);
 
@@ -89,13 +89,13 @@ public static class EditorGUILayout
         return new Vector2(f[0], f[1]);
     });
 
-    public static int Popup(string label, int selectedIndex, string[] displayedOptions) => EditorHost.Field(label, selectedIndex, s => EditorHost.Option(displayedOptions, s));
+    public static int Popup(string label, int index, string[] names) => EditorHost.Field(label, index, s => EditorHost.Option(names, s));
 
-    public static int IntPopup(string label, int selectedValue, string[] displayedOptions, int[] optionValues) => EditorHost.Field(label, selectedValue, s => optionValues[EditorHost.Option(displayedOptions, s)]);
+    public static int IntPopup(string label, int value, string[] names, int[] values) => EditorHost.Field(label, value, s => values[EditorHost.Option(names, s)]);
 
-    public static Object ObjectField(Object obj, Type objType, bool allowSceneObjects, params GUILayoutOption[] options) => ObjectField(null, obj, objType, allowSceneObjects);
+    public static Object ObjectField(Object obj, Type type, bool sceneObjects, params GUILayoutOption[] options) => ObjectField(null, obj, type, sceneObjects);
 
-    public static Object ObjectField(string label, Object obj, Type objType, bool allowSceneObjects, params GUILayoutOption[] options) => EditorHost.Field(label, obj, s => AssetDatabase.LoadAssetAtPath(s, objType));
+    public static Object ObjectField(string label, Object obj, Type type, bool sceneObjects, params GUILayoutOption[] options) => EditorHost.Field(label, obj, s => AssetDatabase.LoadAssetAtPath(s, type));
 }
 
 /// <summary>Editor GUI helpers.</summary>

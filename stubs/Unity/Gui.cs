@@ -9,7 +9,8 @@ namespace UnityEngine;
 /// <summary>Kinds of GUI event; mouseDown and mouseDrag are the old lower-case aliases.</summary>
 public enum EventType
 {
-    MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, Repaint, Layout, DragUpdated, DragPerform, Used, mouseDown = MouseDown, mouseDrag = MouseDrag
+    MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, Repaint, Layout, DragUpdated, DragPerform, Used,
+    mouseDown = MouseDown, mouseDrag = MouseDrag
 }
 
 /// <summary>Modifier keys held during an event.</summary>
@@ -193,7 +194,7 @@ public static class GUILayout
     {
     }
 
-    public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, GUIStyle background) => scrollPosition;
+    public static Vector2 BeginScrollView(Vector2 scroll, bool showHorizontal, bool showVertical, GUIStyle horizontal, GUIStyle vertical, GUIStyle background) => scroll;
 
     public static void EndScrollView()
     {

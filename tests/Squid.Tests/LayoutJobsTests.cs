@@ -1,0 +1,287 @@
+using System.Collections.Generic;
+using Squid.Editor;
+using UnityEditor;
+using Xunit;
+
+namespace Squid.Tests
+{
+    /// <summary>
+    /// The layout editor's jobs, run as a user runs them from the example program.
+    /// </summary>
+    public class LayoutJobsTests
+    {
+        private readonly EditorSession e = new EditorSession();
+
+        [Fact]
+        public void CreatesALayoutAssetBesideTheOthers()
+        {
+            e.Run("select none", "menu \"Assets/Create/Squid Layout\"");
+            SquidLayout first = Selection.activeObject as SquidLayout;
+            e.Run("menu \"Assets/Create/Squid Layout\"");
+            SquidLayout second = Selection.activeObject as SquidLayout;
+
+            Assert.NotNull(first);
+            Assert.StartsWith("Assets/New Squid.SquidLayout", AssetDatabase.GetAssetPath(first));
+            Assert.NotEqual(AssetDatabase.GetAssetPath(first), AssetDatabase.GetAssetPath(second));
+        }
+
+        [Fact]
+        public void ClickCtrlClickAndRubberBandSelect()
+        {
+            SquidLayout layout = e.NewLayout();
+            Button a = e.Drop(120, 100);
+            Button b = e.Drop(300, 300);
+
+            e.Run("event SquidEditor mousedown 150 150", "event SquidEditor mouseup 150 150");
+            Assert.Equal(new Control[] { a }, SquidEditor.Selection);
+
+            e.Run("event SquidEditor keydown LeftControl", "event SquidEditor mousedown 350 350",
+                "event SquidEditor mouseup 350 350", "event SquidEditor keyup LeftControl");
+            Assert.Equal(new Control[] { a, b }, SquidEditor.Selection);
+
+            e.Run("event SquidEditor mousedown 700 550", "event SquidEditor mouseup 700 550");
+            Assert.Empty(SquidEditor.Selection);
+
+            e.Run("event SquidEditor mousedown 100 80", "event SquidEditor mousedrag 250 250");
+            Assert.Contains(layout.Desktop.Controls, c => c is SelectionRect);
+            e.Run("event SquidEditor mouseup 250 250");
+            Assert.Equal(new Control[] { a }, SquidEditor.Selection);
+        }
+
+        [Fact]
+        public void DropsAControlFromTheToolbox()
+        {
+            SquidLayout layout = e.NewLayout();
+            Button button = e.Drop(200, 150);
+
+            Assert.Same(layout.Desktop, button.Parent);
+            Assert.Equal(new Point(200, 125), button.Position);
+            Assert.Equal("button", button.Style);
+            Assert.Equal("Add control", layout.UndoRedo.GetName(layout.UndoRedo.Pointer));
+        }
+
+        [Fact]
+        public void HandlesMoveAndResizeAndOneUndoRestores()
+        {
+            SquidLayout layout = e.NewLayout();
+            Button a = e.Drop(120, 100);
+            e.Run("event SquidEditor mousedown 170 150", "event SquidEditor mouseup 170 150",
+                "event SquidEditor mousedown 170 150", "event SquidEditor mousedrag 190 160",
+                "event SquidEditor mousedrag 200 170", "event SquidEditor mouseup 200 170");
+            Assert.Equal(new Point(150, 95), a.Position);
+            Assert.Equal("Move controls", layout.UndoRedo.GetName(layout.UndoRedo.Pointer));
+
+            e.Run("event SquidEditor mousedown 250 220", "event SquidEditor mousedrag 270 250", "event SquidEditor mouseup 270 250");
+            Assert.Equal(new Point(120, 130), a.Size);
+            Assert.Equal("Resize controls", layout.UndoRedo.GetName(layout.UndoRedo.Pointer));
+
+            e.Run("menu Squid/Undo");
+            Assert.Equal(new Point(100, 100), a.Size);
+            Assert.Equal(new Point(150, 95), a.Position);
+        }
+
+        [Theory]
+        [InlineData("Align left", "10 10 50 20, 10 40 30 60, 10 100 40 40")]
+        [InlineData("Align center", "60 10 50 20, 70 40 30 60, 65 100 40 40")]
+        [InlineData("Align right", "110 10 50 20, 130 40 30 60, 120 100 40 40")]
+        [InlineData("Align top", "10 10 50 20, 130 10 30 60, 70 10 40 40")]
+        [InlineData("Align middle", "10 65 50 20, 130 45 30 60, 70 55 40 40")]
+        [InlineData("Align bottom", "10 120 50 20, 130 80 30 60, 70 100 40 40")]
+        [InlineData("Make same width", "10 10 50 20, 130 40 50 60, 70 100 50 40")]
+        [InlineData("Make same height", "10 10 50 60, 130 40 30 60, 70 100 40 60")]
+        [InlineData("Make same size", "10 10 50 60, 130 40 50 60, 70 100 50 60")]
+        [InlineData("Increase horizontal spacing", "10 10 50 20, 132 40 30 60, 71 100 40 40")]
+        [InlineData("Decrease horizontal spacing", "10 10 50 20, 128 40 30 60, 69 100 40 40")]
+        [InlineData("Equal horizontal spacing", "10 10 50 20, 130 40 30 60, 75 100 40 40")]
+        [InlineData("Remove horizontal spacing", "10 10 50 20, 100 40 30 60, 60 100 40 40")]
+        [InlineData("Increase vertical spacing", "10 10 50 20, 130 41 30 60, 70 102 40 40")]
+        [InlineData("Decrease vertical spacing", "10 10 50 20, 130 39 30 60, 70 98 40 40")]
+        [InlineData("Equal vertical spacing", "10 10 50 20, 130 35 30 60, 70 100 40 40")]
+        [InlineData("Remove vertical spacing", "10 10 50 20, 130 30 30 60, 70 90 40 40")]
+        public void LayoutToolsPlaceTheSelection(string tool, string expected)
+        {
+            SquidLayout layout = e.NewLayout();
+            List<Button> buttons = new List<Button> { e.Drop(100, 100), e.Drop(200, 200), e.Drop(300, 300) };
+            int[][] placed = { new[] { 10, 10, 50, 20 }, new[] { 130, 40, 30, 60 }, new[] { 70, 100, 40, 40 } };
+            for (int i = 0; i < 3; i++)
+            {
+                buttons[i].Position = new Point(placed[i][0], placed[i][1]);
+                buttons[i].Size = new Point(placed[i][2], placed[i][3]);
+            }
+            e.Run("event SquidEditor mousedown 5 30", "event SquidEditor mousedrag 400 400", "event SquidEditor mouseup 400 400");
+            Assert.Equal(3, SquidEditor.Selection.Count);
+
+            e.Run("click SquidEditor \"" + tool + "\"");
+
+            string actual = string.Join(", ", buttons.ConvertAll(b => b.Position.x + " " + b.Position.y + " " + b.Size.x + " " + b.Size.y));
+            Assert.Equal(expected, actual);
+            Assert.Equal(4, layout.UndoRedo.Pointer);
+        }
+
+        [Fact]
+        public void CutCopyPasteAndDeleteFollowTheSelection()
+        {
+            SquidLayout layout = e.NewLayout();
+            Button a = e.Drop(120, 100);
+            a.Text = "hello";
+            Assert.Equal("disabled", e.Answer("menu Squid/Copy"));
+            Assert.Equal("disabled", e.Answer("menu Squid/Cut"));
+            Assert.Equal("disabled", e.Answer("menu Squid/Delete"));
+
+            e.Run("event SquidEditor mousedown 150 150", "event SquidEditor mouseup 150 150", "menu Squid/Copy", "menu Squid/Paste");
+            Button pasted = (Button)SquidEditor.Selection[0];
+            Assert.NotSame(a, pasted);
+            Assert.Same(layout.Desktop, pasted.Parent);
+            Assert.Equal(a.Position, pasted.Position);
+            Assert.Equal("hello", pasted.Text);
+
+            e.Run("menu Squid/Cut");
+            Assert.Null(pasted.Parent);
+            Assert.Empty(SquidEditor.Selection);
+            e.Run("menu Squid/Paste");
+            Button again = (Button)SquidEditor.Selection[0];
+            Assert.NotSame(pasted, again);
+
+            e.Run("menu Squid/Delete");
+            Assert.Null(again.Parent);
+            e.Run("menu Squid/Undo");
+            Assert.Same(layout.Desktop, again.Parent);
+        }
+
+        [Fact]
+        public void UndoAndRedoFromTheMenuAndTheToolbar()
+        {
+            SquidLayout layout = e.NewLayout();
+            Assert.Equal("disabled", e.Answer("menu Squid/Undo"));
+            Assert.Equal("disabled", e.Answer("menu Squid/Redo"));
+
+            Button a = e.Drop(120, 100);
+            e.Run("menu Squid/Undo");
+            Assert.Null(a.Parent);
+            Assert.Equal("disabled", e.Answer("menu Squid/Undo"));
+
+            e.Run("menu Squid/Redo");
+            Assert.Same(layout.Desktop, a.Parent);
+            e.Run("click SquidEditor Undo");
+            Assert.Null(a.Parent);
+            e.Run("click SquidEditor Redo");
+            Assert.Same(layout.Desktop, a.Parent);
+        }
+
+        [Fact]
+        public void SavedLayoutReadsBackWhenSelectedAgain()
+        {
+            SquidLayout layout = e.NewLayout();
+            Button a = e.Drop(120, 100);
+            a.Text = "first";
+            e.Drop(300, 300).Size = new Point(40, 20);
+            e.Run("click SquidEditor Save", "select none", "select \"" + AssetDatabase.GetAssetPath(layout) + "\"");
+
+            List<Control> read = new List<Control>(layout.Desktop.Controls).FindAll(c => c is Button);
+            Assert.Equal(2, read.Count);
+            Assert.NotSame(a, read[0]);
+            Assert.Equal("first", ((Button)read[0]).Text);
+            Assert.Equal(new Point(120, 75), read[0].Position);
+            Assert.Equal(new Point(40, 20), read[1].Size);
+            Assert.Equal("button", read[1].Style);
+        }
+
+        [Fact]
+        public void ToolboxListsTheVisibleControls()
+        {
+            e.NewLayout();
+            List<string> labels = e.Drawn("SquidToolbox").ConvertAll(c => c.Label);
+
+            Assert.Contains("Button", labels);
+            Assert.Contains("Frame", labels);
+            Assert.DoesNotContain("Desktop", labels);
+            Assert.DoesNotContain("TransformTool", labels);
+            Assert.DoesNotContain("SelectionRect", labels);
+            Assert.DoesNotContain("StateButton", labels);
+        }
+
+        [Fact]
+        public void OutlineSelectsReparentsRefusesACycleAndAddsADrop()
+        {
+            SquidLayout layout = e.NewLayout();
+            Control outer = e.Drop(300, 100, "Frame");
+            Control inner = e.Drop(320, 120, "Frame");
+            Button button = e.Drop(120, 100);
+            Assert.Same(outer, inner.Parent);
+            e.Run("menu Squid/Outline", "click Outline Desktop", "click Outline Frame");
+
+            e.Run("event Outline mousedown @Button");
+            Assert.Equal(new Control[] { button }, SquidEditor.Selection);
+
+            e.Run("event Outline mousedrag @Button", "event Outline dragupdated @Frame#2", "event Outline dragperform @Frame#2");
+            Assert.Same(inner, button.Parent);
+            Assert.Equal("Parent changed", layout.UndoRedo.GetName(layout.UndoRedo.Pointer));
+
+            e.Run("event Outline mousedown @Frame", "event Outline mousedrag @Frame", "event Outline dragupdated @Frame#2", "event Outline dragperform @Frame#2");
+            Assert.Same(layout.Desktop, outer.Parent);
+
+            e.Run("event SquidToolbox mousedown @Button", "event SquidToolbox mousedrag @Button",
+                "event Outline dragupdated @Desktop", "event Outline dragperform @Desktop");
+            Assert.Equal("Add controls", layout.UndoRedo.GetName(layout.UndoRedo.Pointer));
+            Assert.Equal(2, new List<Control>(layout.Desktop.Controls).FindAll(c => !(c is TransformTool)).Count);
+        }
+
+        [Fact]
+        public void HistoryListsTheStepsAndMarksTheCurrentOne()
+        {
+            e.NewLayout();
+            e.Drop(120, 100);
+            e.Drop(300, 300);
+            e.Run("menu Squid/Undo", "menu Squid/History");
+
+            List<GuiCall> drawn = e.Drawn("History");
+            List<GuiCall> rows = drawn.FindAll(c => c.Kind == "Foldout");
+            Assert.Equal(new[] { "Start", "Add control", "Add control" }, rows.ConvertAll(c => c.Label));
+            GuiCall mark = drawn.Find(c => c.Kind == "DrawTexture");
+            Assert.Equal(rows[1].Rect.y, mark.Rect.y);
+        }
+
+        [Fact]
+        public void InspectorEditsTwoControlsWithUndoAndOffersTheSkinStyles()
+        {
+            SquidLayout layout = e.NewLayout();
+            Button a = e.Drop(100, 100);
+            Button b = e.Drop(300, 300);
+            e.Run("event SquidEditor mousedown 5 30", "event SquidEditor mousedrag 450 450", "event SquidEditor mouseup 450 450",
+                "menu Squid/Inspector", "type SquidInspector Size \"40 30\"", "event SquidInspector keydown Return");
+
+            Assert.Equal(new Point(40, 30), a.Size);
+            Assert.Equal(new Point(40, 30), b.Size);
+            Assert.Equal("Size changed", layout.UndoRedo.GetName(layout.UndoRedo.Pointer));
+            e.Run("menu Squid/Undo");
+            Assert.Equal(new Point(100, 100), a.Size);
+            Assert.Equal(new Point(100, 100), b.Size);
+
+            Assert.Equal(new[] { "button", "frame" }, SquidInspector.StyleSelection);
+            e.Run("type SquidInspector Style frame");
+            Assert.Equal("frame", a.Style);
+            Assert.Equal("frame", b.Style);
+        }
+
+        private static DockStyle? forcedDock;
+
+        private static DockStyle HandleDock(PropertyProxy proxy, DockStyle value)
+        {
+            return forcedDock ?? value;
+        }
+
+        [Fact]
+        public void RegisteredHandlerEditsItsType()
+        {
+            InspectorProperties.RegisterType<DockStyle>(HandleDock);
+            e.NewLayout();
+            Button a = e.Drop(100, 100);
+            e.Run("event SquidEditor mousedown 150 150", "event SquidEditor mouseup 150 150", "menu Squid/Inspector");
+
+            forcedDock = DockStyle.Left;
+            e.Run("show SquidInspector");
+            forcedDock = null;
+            Assert.Equal(DockStyle.Left, a.Dock);
+        }
+    }
+}

@@ -103,7 +103,8 @@ namespace Squid.Example
 
         /// <summary>
         /// Gives each open window, then the inspector, a Layout and a Repaint pass; the window named
-        /// by the command gets its event, with the typed or pressed input, between the two.
+        /// by the command goes first, so that the others show what its event did, and gets its
+        /// event, with the typed or pressed input, between the two.
         /// </summary>
         private void Passes(ScriptableObject view, Event middle, List<string> words)
         {
@@ -111,6 +112,10 @@ namespace Squid.Example
             if (EditorHost.Inspector != null)
             {
                 views.Add(EditorHost.Inspector);
+            }
+            if (views.Remove(view))
+            {
+                views.Insert(0, view);
             }
 
             foreach (ScriptableObject each in views)

@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using Squid.Editor;
+using UnityEditor;
+using Xunit;
+
+namespace Squid.Tests
+{
+    /// <summary>
+    /// The skin inspector's, the texture selector's and the skin preview's jobs, run as a user
+    /// runs them from the example program.
+    /// </summary>
+    public class SkinJobsTests
+    {
+        private readonly EditorSession e = new EditorSession();
+
+        private static Style State(SquidSkin skin, string name, ControlState state)
+        {
+            return skin.Skin.Styles[name].Styles[state];
+        }
+
+        /// <summary>
+        /// Opens the texture foldout, whose state every style's inspector shares.
+        /// </summary>
+        private void OpenTexture(string label)
+        {
+            if (!e.Drawn("Inspector").Exists(c => c.Label == "u1"))
+            {
+                e.Run("click Inspector \"" + label + "\"");
+            }
+        }
+
+        [Fact]
+        public void CreatesASkinAssetShownInItsInspector()
+        {
+            SquidSkin skin = e.NewSkin();
+
+            Assert.StartsWith("Assets/New Squid.SquidSkin", AssetDatabase.GetAssetPath(skin));
+            Assert.IsType<SkinEditor>(EditorHost.Inspector);
+        }
+
+        [Fact]
+        public void GenerateDefaultAndSaveAreReadBack()
+        {
+            SquidSkin skin = e.NewSkin();
+            e.Run("click Inspector \"Generate Default\"");
+
+            Skin stored = skin.GetInstance();
+            Skin standard = GuiHost.GenerateStandardSkin();
+            Assert.Equal(new[] { "button", "frame" }, new List<string>(stored.Styles.Keys).ToArray());
+            foreach (string name in standard.Styles.Keys)
+            {
+                foreach (ControlState state in standard.Styles[name].Styles.Keys)
+                {
+                    Assert.Equal(standard.Styles[name].Styles[state].Tint, stored.Styles[name].Styles[state].Tint);
+                }
+            }
+
+            e.Run("click Inspector New");
+            Assert.False(skin.GetInstance().Styles.ContainsKey("new style"));
+            e.Run("click Inspector Save");
+            Assert.True(skin.GetInstance().Styles.ContainsKey("new style"));
+        }
+
+        [Fact]
+        public void StylesAreAddedCopiedPastedAndDeleted()
+        {
+            SquidSkin skin = e.NewSkin();
+            e.Run("click Inspector \"Generate Default\"", "type Inspector Clipboard: mine", "click Inspector New");
+            Assert.True(skin.Skin.Styles.ContainsKey("mine"));
+
+            e.Run("click Inspector Styles#1", "choose \"Copy Style\"", "click Inspector Copy");
+            Style copied = State(skin, "button (Copy)", ControlState.Hot);
+            Assert.NotSame(State(skin, "button", ControlState.Hot), copied);
+            Assert.Equal(State(skin, "button", ControlState.Hot).Tint, copied.Tint);
+
+            e.Run("click Inspector Styles#2", "choose \"Paste Style\"");
+            Assert.Equal(State(skin, "button", ControlState.Hot).Tint, State(skin, "frame", ControlState.Hot).Tint);
+
+            // With "button" open, its fifteen state rows come after it: the third is Pressed.
+            e.Run("click Inspector button", "click Inspector Styles#4", "choose \"Copy State\"",
+                "click Inspector Styles#17", "choose \"Paste State (to all)\"");
+            foreach (Style style in skin.Skin.Styles["frame"].Styles.Values)
+            {
+                Assert.Equal(State(skin, "button", ControlState.Pressed).Tint, style.Tint);
+            }
+
+            e.Run("answer no", "click Inspector Styles#17", "choose Delete");
+            Assert.True(skin.Skin.Styles.ContainsKey("frame"));
+            e.Run("answer yes", "click Inspector Styles#17", "choose Delete");
+            Assert.False(skin.Skin.Styles.ContainsKey("frame"));
+        }
+
+        [Fact]
+        public void StateColourOpacityAndUVsAreEdited()
+        {
+            SquidSkin skin = e.NewSkin();
+            e.Run("menu Squid/Editor", "click Inspector \"Generate Default\"", "click Inspector button", "click Inspector Default",
+                "type Inspector Tint \"1 0 0 1\"", "type Inspector Opacity 0.5");
+            OpenTexture("Texture (none)");
+            e.Run("type Inspector u1 0.25", "type Inspector v2 0.75");
+
+            Style style = State(skin, "button", ControlState.Default);
+            Assert.Equal(ColorInt.RGBA(1, 0, 0, 1), style.Tint);
+            Assert.Equal(0.5f, style.Opacity);
+            Assert.Equal(0.25f, style.TextureUV.U1);
+            Assert.Equal(0.75f, style.TextureUV.V2);
+        }
+
+        [Fact]
+        public void TextureSelectorTurnsPixelsIntoUVsAndCancelRestores()
+        {
+            e.Run("texture \"Assets/UI/Resources/btn.png\" 256 128");
+            SquidSkin skin = e.NewSkin();
+            e.Run("menu Squid/Editor", "click Inspector \"Generate Default\"", "click Inspector button", "click Inspector Default");
+            OpenTexture("Texture (none)");
+            e.Run("type Inspector Texture \"Assets/UI/Resources/btn.png\"");
+            Style style = State(skin, "button", ControlState.Default);
+            Assert.Equal("btn", style.Texture);
+            Assert.Equal(256, ((UnityRenderer)GuiHost.Renderer).FindTexture(style.Texture).width);
+
+            // The third popup-styled button is the texture row's, which opens the selector.
+            e.Run("click Inspector Styles#3", "type TextureSelector px#1 64", "type TextureSelector px#4 64");
+            Assert.Equal(0.25f, style.TextureUV.U1);
+            Assert.Equal(0.5f, style.TextureUV.V2);
+
+            e.Run("click TextureSelector Cancel");
+            Assert.Equal(0f, style.TextureUV.U1);
+            Assert.Equal(1f, style.TextureUV.V2);
+            Assert.Equal("btn", style.Texture);
+            Assert.DoesNotContain(EditorHost.Windows, w => w is TextureSelector);
+        }
+
+        [Fact]
+        public void SkinPreviewDrawsTheSelectedStyleInEveryState()
+        {
+            SquidSkin skin = e.NewSkin();
+            // Selecting the skin again shows the generated styles in an editor that was open before.
+            e.Run("click Inspector \"Generate Default\"", "menu Squid/Editor", "select \"" + AssetDatabase.GetAssetPath(skin) + "\"",
+                "event Inspector mousedown @frame");
+
+            List<GuiCall> drawn = e.Drawn("SquidEditor");
+            List<string> expected = new List<string>();
+            foreach (Style style in skin.Skin.Styles["frame"].Styles.Values)
+            {
+                expected.Add("white " + TypeWrapper.FromArgb(style.Tint));
+            }
+            Assert.Equal(15, new HashSet<string>(expected).Count);
+            Assert.Equal(expected, drawn.FindAll(c => c.Kind == "DrawTextureWithTexCoords").ConvertAll(c => c.Value));
+            Assert.Equal(new List<ControlState>(skin.Skin.Styles["frame"].Styles.Keys).ConvertAll(s => s.ToString()),
+                drawn.FindAll(c => c.Kind == "Label").ConvertAll(c => c.Label));
+        }
+    }
+}

@@ -41,15 +41,7 @@ namespace Squid
         {
             foreach (KeyValuePair<ControlState, Style> pair in style.Styles)
             {
-                Style own;
-                if (Styles.TryGetValue(pair.Key, out own))
-                {
-                    own.Paste(pair.Value);
-                }
-                else
-                {
-                    Styles.Add(pair.Key, new Style(pair.Value));
-                }
+                Styles[pair.Key].Paste(pair.Value);
             }
         }
 

@@ -3,6 +3,10 @@ using Xunit;
 
 namespace Squid.Tests
 {
+    /// <summary>
+    /// The runtime's rules that the editor's jobs rest on: docking, picking, the mouse button,
+    /// saving, undo and colours.
+    /// </summary>
     public class RuntimeRulesTests
     {
         private static T Add<T>(IControlContainer parent, T control, DockStyle dock, Point position, Point size, Margin margin = default(Margin)) where T : Control

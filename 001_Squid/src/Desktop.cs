@@ -35,7 +35,7 @@ namespace Squid
 
         /// <summary>
         /// Lays out every control, then per control, parents before children: Update, State,
-        /// LateUpdate.
+        /// LateUpdate; then lays them out again, so that docking wins over a size set in Update.
         /// </summary>
         public new void Update()
         {
@@ -52,6 +52,8 @@ namespace Squid
             {
                 c.Step(hot, down);
             }
+
+            Arrange(true);
         }
 
         /// <summary>

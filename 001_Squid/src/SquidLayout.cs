@@ -34,11 +34,13 @@ namespace Squid
         }
 
         /// <summary>
-        /// Reads a fresh Desktop from Xml; a new empty Desktop where nothing was saved.
+        /// Reads a fresh Desktop from Xml; a new empty Desktop where nothing was saved. The history
+        /// of the old Desktop's controls is dropped.
         /// </summary>
         public void Deserialize()
         {
             Desktop = string.IsNullOrEmpty(Xml) ? new Desktop() : new XmlSerializer().Deserialize<Desktop>(Xml);
+            UndoRedo.Clear();
         }
     }
 }

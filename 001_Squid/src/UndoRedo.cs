@@ -50,6 +50,17 @@ namespace Squid
             Changed();
         }
 
+        /// <summary>
+        /// Drops every item, leaving only the start.
+        /// </summary>
+        public void Clear()
+        {
+            Items.Clear();
+            Names.Clear();
+            Pointer = 0;
+            Changed();
+        }
+
         public void Undo()
         {
             if (!CanUndo)

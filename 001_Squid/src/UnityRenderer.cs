@@ -45,7 +45,8 @@ namespace Squid
 
             Color old = GUI.color;
             GUI.color = ToColor(color);
-            GUI.DrawTextureWithTexCoords(new Rect(x, y, width, height), found, new Rect(uv.U1, uv.V1, uv.U2 - uv.U1, uv.V2 - uv.V1));
+            // The style's V counts from the top of the texture, Unity's from the bottom.
+            GUI.DrawTextureWithTexCoords(new Rect(x, y, width, height), found, new Rect(uv.U1, 1 - uv.V2, uv.U2 - uv.U1, uv.V2 - uv.V1));
             GUI.color = old;
         }
 

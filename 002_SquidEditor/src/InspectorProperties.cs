@@ -294,10 +294,9 @@ namespace Squid.Editor
 
 							if (delegates.ContainsKey(name))
 							{
-								// The handler is invoked through its MethodInfo with a null
-								// instance. This works only because every registered handler is
-								// static.
-								result = delegates[name].Method.Invoke(null, new object[] { property, lastValue });
+								// The registered delegate itself is invoked, so a handler may be
+								// static, an instance method or a lambda.
+								result = delegates[name].DynamicInvoke(property, lastValue);
 								// Both branches behave the same. A differing result is written to
 								// every target, so a mixed selection is unified to the edited
 								// value.

@@ -12,9 +12,13 @@ namespace Squid.Editor
         /// </summary>
         private static readonly int OutlineColor = ColorInt.RGBA(1f, 1f, 1f, 1f);
 
+        /// <summary>
+        /// The layout view sets Position in the window's coordinates, as the mouse gives them, so
+        /// the band is drawn there and not offset by the desktop's position.
+        /// </summary>
         protected override void DrawControl()
         {
-            DrawOutline(Location, Size, OutlineColor);
+            DrawOutline(Position, Size, OutlineColor);
         }
 
         /// <summary>

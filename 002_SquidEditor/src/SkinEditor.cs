@@ -82,6 +82,8 @@ namespace Squid.Editor
             if(EditorApplication.isPlaying)
                 return;
 
+            // The texture rows find their textures through the renderer, as the editor window does.
+            GuiHost.Renderer = new UnityRenderer();
             SquidEditor.SelectedStyle = String.Empty;
             skinAsset = Selection.activeObject as SquidSkin;
 

@@ -408,6 +408,9 @@ namespace Squid.Editor
             {
                 SelectedLayout.Deserialize();
                 Desktop = SelectedLayout.Desktop;
+                // The controls read back are new, so nothing of the old desktop stays selected.
+                Selection.Clear();
+                ChangeSelection();
 
                 if (SelectedLayout.Skin != null)
                     Skin = SelectedLayout.Skin.GetInstance();
@@ -453,7 +456,10 @@ namespace Squid.Editor
                 AddState(ControlState.SelectedFocused, frame3);
                 AddState(ControlState.SelectedDisabled, frame3);
 
-                SelectedSkin.Deserialize();
+                // A skin that the inspector has read already is not read again, so the preview,
+                // the inspector and Save share one Skin.
+                if (SelectedSkin.Skin == null)
+                    SelectedSkin.Deserialize();
                 Skin = SelectedSkin.Skin;
             }
         }
@@ -738,8 +744,9 @@ namespace Squid.Editor
                 SelectedLayout.Desktop.Update();
             }
 
-            // The button state moves only on Repaint, so the release is handled on that pass alone;
-            // the passes until the next Repaint would otherwise toggle a Ctrl-click back.
+            // The button state moves only on Repaint, so the release and the press are handled on
+            // that pass alone; the passes until the next Repaint would otherwise toggle a
+            // Ctrl-click back, or take a press for a grab of the transform tool's stale frame.
             if (eventType == EventType.Repaint && GuiHost.MouseButton(0) == ButtonState.Released)
             {
                 SelectionRect.Parent = null;
@@ -802,7 +809,7 @@ namespace Squid.Editor
                     SelectionRect.Parent = SelectedLayout.Desktop;
                 }
             }
-            else if (GuiHost.MouseButton(0) == ButtonState.Pressed)
+            else if (eventType == EventType.Repaint && GuiHost.MouseButton(0) == ButtonState.Pressed)
             {
                 MousePosition = GuiHost.MousePosition;
 
@@ -893,7 +900,8 @@ namespace Squid.Editor
             // Update control
             if (Event.current.type == EventType.Repaint)
             {
-                GuiHost.SetSkin(Skin);
+                // The asset's Skin, which Generate Default replaces and the inspector edits.
+                GuiHost.SetSkin(SelectedSkin.Skin);
                 GuiHost.TimeElapsed = Time.deltaTime * 1000f;
                 GuiHost.SetMouse((int)mousePosition.x, (int)mousePosition.y, (int)(Input.GetAxis("Mouse ScrollWheel") * 2f));
                 GuiHost.SetButton(0, MouseDown);

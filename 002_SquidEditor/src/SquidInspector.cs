@@ -39,16 +39,33 @@ namespace Squid.Editor
         private void OnDestroy()
         {
             SquidEditor.SelectionChanged -= SquidEditor_SelectionChanged;
+            if (Target != null)
+            {
+                Target.UndoRedo.OnChanged -= SquidEditor_SelectionChanged;
+            }
         }
 
+        /// <summary>
+        /// Follows the selected layout and its history.
+        /// </summary>
         private void OnSelectionChange()
         {
+            if (Target != null)
+            {
+                Target.UndoRedo.OnChanged -= SquidEditor_SelectionChanged;
+            }
             Target = Selection.activeObject as SquidLayout;
+            if (Target != null)
+            {
+                Target.UndoRedo.OnChanged += SquidEditor_SelectionChanged;
+            }
             SquidEditor_SelectionChanged(null, null);
         }
 
         /// <summary>
-        /// Rebuilds the properties over the current selection and the style names of the skin.
+        /// Rebuilds the properties over the current selection and the style names of the skin; on
+        /// every change of the layout's history too, so that an edit's "before" values are the
+        /// current ones.
         /// </summary>
         private void SquidEditor_SelectionChanged(object sender, EventArgs e)
         {

@@ -105,20 +105,27 @@ namespace Squid.Editor
 
             searchString = GUILayout.TextField(searchString, searchStyle, GUILayout.Width(150));
             
-            GUILayout.Button("", cancelStyle);
+            if(GUILayout.Button("", cancelStyle))
+                searchString = string.Empty;
             GUILayout.EndHorizontal();
 
             scroll = EditorGUILayout.BeginScrollView(scroll);
 
             foreach(var k in tt.Keys)
             {
+                // Only the types whose name holds the search text are listed, case ignored, and a
+                // category with none of them is left out.
+                var found = tt[k].FindAll(t => t.Name.IndexOf(searchString, StringComparison.OrdinalIgnoreCase) >= 0);
+                if(found.Count == 0)
+                    continue;
+
                 GUILayout.Label(k, EditorStyles.boldLabel);
                 // Indent is raised by two here and lowered by two below; the counts must stay
                 // paired.
                 EditorGUI.indentLevel ++;
                 EditorGUI.indentLevel ++;
 
-                foreach(var item in tt[k])
+                foreach(var item in found)
                 {
                     DragButton(item.Name, item);
                 }

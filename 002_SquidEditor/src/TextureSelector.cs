@@ -12,6 +12,7 @@ public class TextureSelector : EditorWindow
 {
     public Style Style;
 	private Texture2D Texture;
+	private string TextureName;
 	private Texture2D TempTexture;
 	private Texture2D Background;
 	private UVCoords Coords;
@@ -55,6 +56,7 @@ public class TextureSelector : EditorWindow
 		BoxStyle.normal.background = Background;
         // Snapshot of the original UVs and texture, used only by Cancel.
         Coords = Style.TextureUV;
+        TextureName = Style.Texture;
 		TempTexture = Texture = (GuiHost.Renderer as UnityRenderer).FindTexture(Style.Texture);
 		if ( TempTexture != null)
 		{
@@ -147,9 +149,12 @@ public class TextureSelector : EditorWindow
         // typed UV values are overwritten.
         if (TempTexture != null)
         {
-            if (TempTexture.name != Style.Texture)
+            if (TempTexture != (GuiHost.Renderer as UnityRenderer).FindTexture(Style.Texture))
             {
-                Style.Texture = TempTexture.name;
+                // A texture picked here is stored by its Resources-relative name, as TypeWrapper
+                // stores it: "Assets/UI/Resources/Skins/btn.png" becomes "Skins/btn".
+                Style.Texture = System.IO.Path.ChangeExtension(AssetDatabase.GetAssetPath(TempTexture), null);
+                Style.Texture = Style.Texture.Substring(Style.Texture.IndexOf("Resources")).Replace("Resources/", "");
             }
             // Clamped to the texture size inclusive, so X2 equal to width maps to U 1.0.
             X1 = Mathf.Clamp(X1, 0, TempTexture.width);
@@ -349,9 +354,9 @@ public class TextureSelector : EditorWindow
 		}
 		if (GUILayout.Button("Cancel", GUILayout.Width(100)))
 		{
-			// The style was edited in place, so Cancel writes back the snapshot; a missing
-			// original texture becomes an empty name.
-			Style.Texture =  Texture != null ? Texture.name : string.Empty;
+			// The style was edited in place, so Cancel writes back the snapshot of its texture
+			// name and UVs.
+			Style.Texture = TextureName;
 			Style.TextureUV = Coords;
 			Close();			
 		}

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -124,8 +125,10 @@ public static class AssetDatabase
 {
     internal static Dictionary<string, Object> assets = new();
 
+    /// <summary>Stores the asset at the path, a repeated '/' read as one, as Unity reads it.</summary>
     public static void CreateAsset(Object asset, string path)
     {
+        path = Regex.Replace(path, "/+", "/");
         assets.Remove(GetAssetPath(asset));
         assets[path] = asset;
         asset.name = Path.GetFileNameWithoutExtension(path);
@@ -133,9 +136,10 @@ public static class AssetDatabase
 
     public static string GetAssetPath(Object asset) => assets.FirstOrDefault(a => asset != null && a.Value == asset).Key ?? "";
 
-    /// <summary>The path, or with " 1", " 2", ... before the extension while taken.</summary>
+    /// <summary>The path (a repeated '/' read as one), or with " 1", " 2", ... before the extension while taken.</summary>
     public static string GenerateUniqueAssetPath(string path)
     {
+        path = Regex.Replace(path, "/+", "/");
         string extension = Path.GetExtension(path);
         string result = path;
         for (int i = 1; assets.ContainsKey(result); i++)

@@ -73,7 +73,8 @@ public static class EditorGUILayout
 
     public static float Slider(float value, float min, float max) => Slider(null, value, min, max);
 
-    public static float Slider(string label, float value, float min, float max) => EditorHost.Field(label, value, EditorHost.Float);
+    /// <summary>Never gives a value outside min..max, typed or not.</summary>
+    public static float Slider(string label, float value, float min, float max) => EditorHost.Field(label, Math.Clamp(value, min, max), s => Math.Clamp(EditorHost.Float(s), min, max));
 
     public static Color ColorField(Color value) => ColorField(null, value);
 

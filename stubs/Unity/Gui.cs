@@ -144,7 +144,8 @@ public static class GUI
 
     public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) => Texture(position, image);
 
-    public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) => Texture(position, image);
+    /// <summary>Records the texture coordinates after the texture and the colour.</summary>
+    public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) => Texture(position, image, " " + texCoords);
 
     public static void Label(Rect position, string text) => EditorHost.Draw(position, text);
 
@@ -154,7 +155,7 @@ public static class GUI
 
     public static void FocusControl(string name) => EditorHost.FocusedControl = name;
 
-    private static void Texture(Rect position, Texture image, [CallerMemberName] string kind = null) => EditorHost.Draw(position, null, null, image?.name + " " + color, kind);
+    private static void Texture(Rect position, Texture image, string texCoords = null, [CallerMemberName] string kind = null) => EditorHost.Draw(position, null, null, image?.name + " " + color + texCoords, kind);
 }
 
 /// <summary>Immediate-mode GUI laid out in rows (see EditorHost).</summary>

@@ -11,7 +11,8 @@ namespace Squid.Tests
 {
     /// <summary>
     /// Drives the editor through the example program's commands, as a user would. The editor's
-    /// state is static, so every test starts from a new asset of its own and an empty selection.
+    /// state is static, so every test starts from a new asset of its own, an empty selection, and
+    /// no window or renderer, as the editor starts.
     /// </summary>
     public class EditorSession
     {
@@ -22,6 +23,11 @@ namespace Squid.Tests
         {
             session = new Session(Output);
             SquidEditor.Selection.Clear();
+            foreach (EditorWindow window in EditorHost.Windows.ToArray())
+            {
+                window.Close();
+            }
+            GuiHost.Renderer = null;
         }
 
         public void Run(params string[] lines)

@@ -23,6 +23,12 @@ namespace Squid.Tests
             Assert.NotNull(first);
             Assert.StartsWith("Assets/New Squid.SquidLayout", AssetDatabase.GetAssetPath(first));
             Assert.NotEqual(AssetDatabase.GetAssetPath(first), AssetDatabase.GetAssetPath(second));
+
+            // Beside a selected asset in a folder of its own, numbered once the name is taken.
+            e.Run("texture \"Assets/Beside/dial.png\" 64 64", "select \"Assets/Beside/dial.png\"",
+                "menu \"Assets/Create/Squid Layout\"", "menu \"Assets/Create/Squid Layout\"");
+            Assert.Equal("Assets/Beside/New Squid.SquidLayout 1.asset", AssetDatabase.GetAssetPath(Selection.activeObject));
+            Assert.NotNull(AssetDatabase.LoadAssetAtPath("Assets/Beside/New Squid.SquidLayout.asset", typeof(SquidLayout)));
         }
 
         [Fact]
@@ -42,8 +48,13 @@ namespace Squid.Tests
             e.Run("event SquidEditor mousedown 700 550", "event SquidEditor mouseup 700 550");
             Assert.Empty(SquidEditor.Selection);
 
+            // The first click after the selection was cleared selects, though the old frame was there.
+            e.Run("event SquidEditor mousedown 150 150", "event SquidEditor mouseup 150 150");
+            Assert.Equal(new Control[] { a }, SquidEditor.Selection);
+
             e.Run("event SquidEditor mousedown 100 80", "event SquidEditor mousedrag 250 250");
             Assert.Contains(layout.Desktop.Controls, c => c is SelectionRect);
+            Assert.Contains(e.Drawn("SquidEditor"), c => c.Rect.Equals(new UnityEngine.Rect(100, 80, 150, 1)));
             e.Run("event SquidEditor mouseup 250 250");
             Assert.Equal(new Control[] { a }, SquidEditor.Selection);
         }
@@ -123,6 +134,7 @@ namespace Squid.Tests
         {
             SquidLayout layout = e.NewLayout();
             Button a = e.Drop(120, 100);
+            Button b = e.Drop(400, 300);
             a.Text = "hello";
             Assert.Equal("disabled", e.Answer("menu Squid/Copy"));
             Assert.Equal("disabled", e.Answer("menu Squid/Cut"));
@@ -146,6 +158,10 @@ namespace Squid.Tests
             Assert.Null(again.Parent);
             e.Run("menu Squid/Undo");
             Assert.Same(layout.Desktop, again.Parent);
+
+            // Undo puts a deleted control back at its place among its siblings.
+            e.Run("event SquidEditor mousedown 450 350", "event SquidEditor mouseup 450 350", "menu Squid/Delete", "menu Squid/Undo");
+            Assert.Equal(new Control[] { a, b, again }, new List<Control>(layout.Desktop.Controls).FindAll(c => c is Button));
         }
 
         [Fact]
@@ -175,7 +191,8 @@ namespace Squid.Tests
             Button a = e.Drop(120, 100);
             a.Text = "first";
             e.Drop(300, 300).Size = new Point(40, 20);
-            e.Run("click SquidEditor Save", "select none", "select \"" + AssetDatabase.GetAssetPath(layout) + "\"");
+            e.Run("menu Squid/History", "event SquidEditor mousedown 150 150", "event SquidEditor mouseup 150 150",
+                "click SquidEditor Save", "select none", "select \"" + AssetDatabase.GetAssetPath(layout) + "\"");
 
             List<Control> read = new List<Control>(layout.Desktop.Controls).FindAll(c => c is Button);
             Assert.Equal(2, read.Count);
@@ -184,6 +201,15 @@ namespace Squid.Tests
             Assert.Equal(new Point(120, 75), read[0].Position);
             Assert.Equal(new Point(40, 20), read[1].Size);
             Assert.Equal("button", read[1].Style);
+
+            // Read back with nothing selected and a history of its own: a press where the old
+            // frame was moves nothing.
+            Assert.Empty(SquidEditor.Selection);
+            Assert.DoesNotContain(layout.Desktop.Controls, c => c is TransformTool);
+            e.Run("event SquidEditor mousedown 150 150", "event SquidEditor mousedrag 170 170", "event SquidEditor mouseup 170 170");
+            Assert.Equal(0, layout.UndoRedo.Length);
+            e.Drop(500, 100);
+            Assert.Equal(new[] { "Start", "Add control" }, e.Drawn("History").FindAll(c => c.Kind == "Foldout").ConvertAll(c => c.Label));
         }
 
         [Fact]
@@ -198,15 +224,30 @@ namespace Squid.Tests
             Assert.DoesNotContain("TransformTool", labels);
             Assert.DoesNotContain("SelectionRect", labels);
             Assert.DoesNotContain("StateButton", labels);
+
+            // The search field filters by name, case ignored, and a listed type is still dragged.
+            e.Run("type SquidToolbox \"Available Controls\" fRA");
+            labels = e.Drawn("SquidToolbox").ConvertAll(c => c.Label);
+            Assert.Contains("Squid", labels);
+            Assert.Contains("Frame", labels);
+            Assert.DoesNotContain("Button", labels);
+            Assert.IsType<Frame>(e.Drop(200, 150, "Frame"));
+
+            e.Run("type SquidToolbox \"Available Controls\" xyz");
+            Assert.DoesNotContain("Squid", e.Drawn("SquidToolbox").ConvertAll(c => c.Label));
+            e.Run("click SquidToolbox \"Available Controls\"");
+            labels = e.Drawn("SquidToolbox").ConvertAll(c => c.Label);
+            Assert.Contains("Button", labels);
+            Assert.Contains("Frame", labels);
         }
 
         [Fact]
         public void OutlineSelectsReparentsRefusesACycleAndAddsADrop()
         {
             SquidLayout layout = e.NewLayout();
+            Button button = e.Drop(120, 100);
             Control outer = e.Drop(300, 100, "Frame");
             Control inner = e.Drop(320, 120, "Frame");
-            Button button = e.Drop(120, 100);
             Assert.Same(outer, inner.Parent);
             e.Run("menu Squid/Outline", "click Outline Desktop", "click Outline Frame");
 
@@ -216,6 +257,12 @@ namespace Squid.Tests
             e.Run("event Outline mousedrag @Button", "event Outline dragupdated @Frame#2", "event Outline dragperform @Frame#2");
             Assert.Same(inner, button.Parent);
             Assert.Equal("Parent changed", layout.UndoRedo.GetName(layout.UndoRedo.Pointer));
+
+            // Undo puts the button back before the frame, where it was.
+            e.Run("menu Squid/Undo");
+            Assert.Equal(0, layout.Desktop.Controls.IndexOf(button));
+            e.Run("menu Squid/Redo");
+            Assert.Same(inner, button.Parent);
 
             e.Run("event Outline mousedown @Frame", "event Outline mousedrag @Frame", "event Outline dragupdated @Frame#2", "event Outline dragperform @Frame#2");
             Assert.Same(layout.Desktop, outer.Parent);
@@ -257,6 +304,11 @@ namespace Squid.Tests
             Assert.Equal(new Point(100, 100), a.Size);
             Assert.Equal(new Point(100, 100), b.Size);
 
+            // An edit after a layout tool is undone to the tool's result.
+            e.Run("click SquidEditor \"Align left\"", "type SquidInspector Position \"30 40\"", "event SquidInspector keydown Return", "menu Squid/Undo");
+            Assert.Equal(new Point(100, 75), a.Position);
+            Assert.Equal(new Point(100, 275), b.Position);
+
             Assert.Equal(new[] { "button", "frame" }, SquidInspector.StyleSelection);
             e.Run("type SquidInspector Style frame");
             Assert.Equal("frame", a.Style);
@@ -270,11 +322,26 @@ namespace Squid.Tests
             return forcedDock ?? value;
         }
 
+        /// <summary>
+        /// A value type of the test's own, and a control with a property of it.
+        /// </summary>
+        public struct Needle
+        {
+            public int Angle;
+        }
+
+        private class Dial : Control
+        {
+            public Needle Needle { get; set; }
+        }
+
         [Fact]
         public void RegisteredHandlerEditsItsType()
         {
             InspectorProperties.RegisterType<DockStyle>(HandleDock);
-            e.NewLayout();
+            int? forcedAngle = null;
+            InspectorProperties.RegisterType<Needle>((proxy, value) => forcedAngle.HasValue ? new Needle { Angle = forcedAngle.Value } : value);
+            SquidLayout layout = e.NewLayout();
             Button a = e.Drop(100, 100);
             e.Run("event SquidEditor mousedown 150 150", "event SquidEditor mouseup 150 150", "menu Squid/Inspector");
 
@@ -282,6 +349,17 @@ namespace Squid.Tests
             e.Run("show SquidInspector");
             forcedDock = null;
             Assert.Equal(DockStyle.Left, a.Dock);
+
+            // A lambda handler edits its type, with undo.
+            Dial dial = new Dial { Position = new Point(400, 300), Size = new Point(50, 50) };
+            dial.Parent = layout.Desktop;
+            e.Run("event SquidEditor mousedown 420 345", "event SquidEditor mouseup 420 345");
+            forcedAngle = 90;
+            e.Run("event SquidInspector keydown Return");
+            forcedAngle = null;
+            Assert.Equal(90, dial.Needle.Angle);
+            e.Run("menu Squid/Undo");
+            Assert.Equal(0, dial.Needle.Angle);
         }
     }
 }

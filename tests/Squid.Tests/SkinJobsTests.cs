@@ -55,7 +55,8 @@ namespace Squid.Tests
                 }
             }
 
-            e.Run("click Inspector New");
+            // The editor window reads the skin after the inspector: Save keeps the inspector's edits.
+            e.Run("menu Squid/Editor", "click Inspector New");
             Assert.False(skin.GetInstance().Styles.ContainsKey("new style"));
             e.Run("click Inspector Save");
             Assert.True(skin.GetInstance().Styles.ContainsKey("new style"));
@@ -93,8 +94,9 @@ namespace Squid.Tests
         [Fact]
         public void StateColourOpacityAndUVsAreEdited()
         {
+            // No editor window is open: the texture rows find the renderer all the same.
             SquidSkin skin = e.NewSkin();
-            e.Run("menu Squid/Editor", "click Inspector \"Generate Default\"", "click Inspector button", "click Inspector Default",
+            e.Run("click Inspector \"Generate Default\"", "click Inspector button", "click Inspector Default",
                 "type Inspector Tint \"1 0 0 1\"", "type Inspector Opacity 0.5");
             OpenTexture("Texture (none)");
             e.Run("type Inspector u1 0.25", "type Inspector v2 0.75");
@@ -104,50 +106,65 @@ namespace Squid.Tests
             Assert.Equal(0.5f, style.Opacity);
             Assert.Equal(0.25f, style.TextureUV.U1);
             Assert.Equal(0.75f, style.TextureUV.V2);
+            e.Run("type Inspector Opacity 1.5");
+            Assert.Equal(1f, style.Opacity);
+
+            // The preview hands Unity the region with V counted from the bottom.
+            e.Run("menu Squid/Editor", "event Inspector mousedown @button");
+            Assert.EndsWith("(x:0.25, y:0.25, width:0.75, height:0.75)", e.Drawn("SquidEditor").Find(c => c.Kind == "DrawTextureWithTexCoords").Value);
         }
 
         [Fact]
         public void TextureSelectorTurnsPixelsIntoUVsAndCancelRestores()
         {
-            e.Run("texture \"Assets/UI/Resources/btn.png\" 256 128");
+            e.Run("texture \"Assets/UI/Resources/Skins/btn.png\" 256 128", "texture \"Assets/UI/Resources/Skins/knob.png\" 64 64");
             SquidSkin skin = e.NewSkin();
             e.Run("menu Squid/Editor", "click Inspector \"Generate Default\"", "click Inspector button", "click Inspector Default");
             OpenTexture("Texture (none)");
-            e.Run("type Inspector Texture \"Assets/UI/Resources/btn.png\"");
+            e.Run("type Inspector Texture \"Assets/UI/Resources/Skins/btn.png\"");
             Style style = State(skin, "button", ControlState.Default);
-            Assert.Equal("btn", style.Texture);
+            Assert.Equal("Skins/btn", style.Texture);
             Assert.Equal(256, ((UnityRenderer)GuiHost.Renderer).FindTexture(style.Texture).width);
 
             // The third popup-styled button is the texture row's, which opens the selector.
-            e.Run("click Inspector Styles#3", "type TextureSelector px#1 64", "type TextureSelector px#4 64");
+            e.Run("click Inspector Styles#3", "type TextureSelector px#1 64", "type TextureSelector px#4 64", "click TextureSelector OK");
             Assert.Equal(0.25f, style.TextureUV.U1);
             Assert.Equal(0.5f, style.TextureUV.V2);
+            Assert.Equal("Skins/btn", style.Texture);
+
+            e.Run("click Inspector Styles#3", "type TextureSelector ObjectField \"Assets/UI/Resources/Skins/knob.png\"", "type TextureSelector px#1 32");
+            Assert.Equal("Skins/knob", style.Texture);
+            Assert.Equal(0.5f, style.TextureUV.U1);
 
             e.Run("click TextureSelector Cancel");
-            Assert.Equal(0f, style.TextureUV.U1);
-            Assert.Equal(1f, style.TextureUV.V2);
-            Assert.Equal("btn", style.Texture);
+            Assert.Equal(0.25f, style.TextureUV.U1);
+            Assert.Equal(0.5f, style.TextureUV.V2);
+            Assert.Equal("Skins/btn", style.Texture);
             Assert.DoesNotContain(EditorHost.Windows, w => w is TextureSelector);
         }
 
         [Fact]
         public void SkinPreviewDrawsTheSelectedStyleInEveryState()
         {
+            // The editor window is open before the skin is made: the preview follows Generate Default.
+            e.Run("select none", "menu Squid/Editor");
             SquidSkin skin = e.NewSkin();
-            // Selecting the skin again shows the generated styles in an editor that was open before.
-            e.Run("click Inspector \"Generate Default\"", "menu Squid/Editor", "select \"" + AssetDatabase.GetAssetPath(skin) + "\"",
-                "event Inspector mousedown @frame");
+            e.Run("click Inspector \"Generate Default\"", "event Inspector mousedown @frame");
 
             List<GuiCall> drawn = e.Drawn("SquidEditor");
             List<string> expected = new List<string>();
             foreach (Style style in skin.Skin.Styles["frame"].Styles.Values)
             {
-                expected.Add("white " + TypeWrapper.FromArgb(style.Tint));
+                expected.Add("white " + TypeWrapper.FromArgb(style.Tint) + " (x:0, y:0, width:1, height:1)");
             }
             Assert.Equal(15, new HashSet<string>(expected).Count);
             Assert.Equal(expected, drawn.FindAll(c => c.Kind == "DrawTextureWithTexCoords").ConvertAll(c => c.Value));
             Assert.Equal(new List<ControlState>(skin.Skin.Styles["frame"].Styles.Keys).ConvertAll(s => s.ToString()),
                 drawn.FindAll(c => c.Kind == "Label").ConvertAll(c => c.Label));
+            Assert.Equal(new UnityEngine.Rect(4, 29, 100, 100), drawn.Find(c => c.Kind == "Label").Rect);
+
+            e.Run("type Inspector Clipboard: later", "click Inspector New", "event Inspector mousedown @later");
+            Assert.Equal(15, e.Drawn("SquidEditor").FindAll(c => c.Kind == "DrawTextureWithTexCoords").Count);
         }
     }
 }

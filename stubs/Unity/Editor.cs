@@ -47,7 +47,9 @@ public class EditorWindow : ScriptableObject
         Send(this, "OnDestroy");
     }
 
-    public void Repaint() => EditorHost.RepaintRequests++;
+    public void Repaint()
+    {
+    }
 }
 
 /// <summary>A custom inspector; the base draws nothing.</summary>
@@ -64,9 +66,8 @@ public class MenuItem : Attribute
 {
     public string menuItem;
     public bool validate;
-    public int priority;
 
-    public MenuItem(string itemName, bool isValidateFunction = false, int priority = 1000) => (menuItem, validate, this.priority) = (itemName, isValidateFunction, priority);
+    public MenuItem(string itemName, bool isValidateFunction = false, int priority = 1000) => (menuItem, validate) = (itemName, isValidateFunction);
 }
 
 /// <summary>Names the type an Editor subclass inspects.</summary>
@@ -151,13 +152,17 @@ public static class AssetDatabase
 
     public static Object LoadAssetAtPath(string path, Type type) => path != null && assets.TryGetValue(path, out Object asset) && type.IsInstanceOfType(asset) ? asset : null;
 
-    public static void SaveAssets() => EditorHost.SaveCount++;
+    public static void SaveAssets()
+    {
+    }
 }
 
 /// <summary>Dirty marks, dialogs and the project window.</summary>
 public static class EditorUtility
 {
-    public static void SetDirty(Object target) => EditorHost.DirtyCount++;
+    public static void SetDirty(Object target)
+    {
+    }
 
     public static void FocusProjectWindow()
     {
@@ -167,7 +172,6 @@ public static class EditorUtility
     {
         bool answer = EditorHost.DialogAnswer ?? false;
         EditorHost.DialogAnswer = null;
-        EditorHost.LastDialog = title;
         return answer;
     }
 }
@@ -209,7 +213,9 @@ public static class ObjectNames
 /// <summary>Scene view handles.</summary>
 public static class HandleUtility
 {
-    public static void AddDefaultControl(int controlId) => EditorHost.DefaultControl = controlId;
+    public static void AddDefaultControl(int controlId)
+    {
+    }
 }
 
 /// <summary>Cursor feedback of a drag.</summary>
@@ -225,19 +231,19 @@ public static class DragAndDrop
 
     public static DragAndDropVisualMode visualMode { get; set; }
 
-    public static void PrepareStartDrag()
-    {
-        data.Clear();
-        EditorHost.DragTitle = null;
-    }
+    public static void PrepareStartDrag() => data.Clear();
 
     public static void SetGenericData(string type, object value) => data[type] = value;
 
     public static object GetGenericData(string type) => data.TryGetValue(type, out object value) ? value : null;
 
-    public static void StartDrag(string title) => EditorHost.DragTitle = title;
+    public static void StartDrag(string title)
+    {
+    }
 
-    public static void AcceptDrag() => EditorHost.DropsAccepted++;
+    public static void AcceptDrag()
+    {
+    }
 }
 
 /// <summary>A context menu; ShowAsContext hands it to the host (EditorHost.Menu, EditorHost.Choose).</summary>
@@ -289,5 +295,5 @@ public enum MouseCursor
 /// <summary>Built-in editor skins.</summary>
 public enum EditorSkin
 {
-    Game, Inspector, Scene
+    Scene
 }

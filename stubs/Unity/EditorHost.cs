@@ -17,11 +17,9 @@ public class GuiCall
     public string Label;
     public string Value;
     public Rect Rect;
-
-    public override string ToString() => Kind + " \"" + Label + "\" = " + Value + " " + Rect;
 }
 
-/// <summary>The host's side: open windows, the inspector, GUI passes, their records and inputs, menu, dialog, counters.</summary>
+/// <summary>The host's side: open windows, the inspector, GUI passes, their records and inputs, menu and dialog.</summary>
 public static class EditorHost
 {
     private const float RowHeight = 18;
@@ -46,29 +44,8 @@ public static class EditorHost
     /// <summary>The context menu last shown (ShowAsContext).</summary>
     public static GenericMenu Menu { get; internal set; }
 
-    /// <summary>Texts of the items of Menu, separators left out.</summary>
-    public static List<string> MenuItems => Menu == null ? new List<string>() : Menu.items.Where(i => i.Key != null).Select(i => i.Key).ToList();
-
     /// <summary>Answer for the next DisplayDialog (then reset to null); null means no.</summary>
     public static bool? DialogAnswer { get; set; }
-
-    public static string LastDialog { get; internal set; }
-
-    /// <summary>Counts of AssetDatabase.SaveAssets, EditorUtility.SetDirty, EditorWindow.Repaint and DragAndDrop.AcceptDrag.</summary>
-    public static int SaveCount { get; internal set; }
-
-    public static int DirtyCount { get; internal set; }
-
-    public static int RepaintRequests { get; internal set; }
-
-    public static int DropsAccepted { get; internal set; }
-
-    /// <summary>Last DragAndDrop.StartDrag title (null after PrepareStartDrag), GUI.FocusControl name, AddDefaultControl id.</summary>
-    public static string DragTitle { get; internal set; }
-
-    public static string FocusedControl { get; internal set; }
-
-    public static int DefaultControl { get; internal set; }
 
     /// <summary>Sets Event.current, resets the pass, calls OnGUI or OnInspectorGUI, keeps the record, drops the inputs.</summary>
     public static void RunPass(ScriptableObject view, Event e)

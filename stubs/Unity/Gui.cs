@@ -17,7 +17,7 @@ public enum EventType
 [Flags]
 public enum EventModifiers
 {
-    None = 0, Shift = 1, Control = 2, Alt = 4
+    None = 0, Control = 2, Alt = 4
 }
 
 /// <summary>Keys.</summary>
@@ -153,7 +153,9 @@ public static class GUI
     {
     }
 
-    public static void FocusControl(string name) => EditorHost.FocusedControl = name;
+    public static void FocusControl(string name)
+    {
+    }
 
     private static void Texture(Rect position, Texture image, string texCoords = null, [CallerMemberName] string kind = null) => EditorHost.Draw(position, null, null, image?.name + " " + color + texCoords, kind);
 }

@@ -51,11 +51,10 @@ public class Texture : Object
     public int height { get; protected set; }
 }
 
-/// <summary>A texture whose pixels are kept as set; LoadImage reads the size from a PNG header.</summary>
+/// <summary>A texture of a given size; its pixels are not kept, and LoadImage reads the size from a PNG header.</summary>
 public class Texture2D : Texture
 {
     private static Texture2D white;
-    private Dictionary<int, Color> pixels = new();
 
     public Texture2D(int width, int height, TextureFormat format, bool mipmap)
     {
@@ -70,7 +69,6 @@ public class Texture2D : Texture
             if (white == null)
             {
                 white = new Texture2D(1, 1, TextureFormat.ARGB32, false) { name = "white" };
-                white.SetPixel(0, 0, Color.white);
             }
             return white;
         }
@@ -80,9 +78,9 @@ public class Texture2D : Texture
 
     public TextureWrapMode wrapMode { get; set; }
 
-    public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
-
-    public Color GetPixel(int x, int y) => pixels.TryGetValue(y * width + x, out Color c) ? c : new Color(0, 0, 0, 0);
+    public void SetPixel(int x, int y, Color color)
+    {
+    }
 
     public void Apply()
     {
@@ -96,7 +94,6 @@ public class Texture2D : Texture
         }
         width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
         height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
-        pixels.Clear();
         return true;
     }
 }
@@ -110,13 +107,13 @@ public enum TextureFormat
 /// <summary>Texture filtering.</summary>
 public enum FilterMode
 {
-    Point, Bilinear
+    Point
 }
 
 /// <summary>Texture wrapping.</summary>
 public enum TextureWrapMode
 {
-    Repeat, Clamp
+    Repeat
 }
 
 /// <summary>A font; plain.</summary>

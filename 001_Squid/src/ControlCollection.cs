@@ -42,27 +42,5 @@ namespace Squid
             this[index].parent = null;
             base.RemoveItem(index);
         }
-
-        protected override void SetItem(int index, Control item)
-        {
-            if (item.Parent != null)
-            {
-                item.Parent = null;
-            }
-
-            this[index].parent = null;
-            base.SetItem(index, item);
-            item.parent = owner;
-        }
-
-        protected override void ClearItems()
-        {
-            foreach (Control control in this)
-            {
-                control.parent = null;
-            }
-
-            base.ClearItems();
-        }
     }
 }

@@ -48,10 +48,5 @@ namespace Squid
         {
             return x * 397 ^ y;
         }
-
-        public override string ToString()
-        {
-            return x + " " + y;
-        }
     }
 }

@@ -60,7 +60,7 @@ namespace Squid
             List<object> values = new List<object>();
             foreach (object target in Targets)
             {
-                values.Add(target.GetType().GetProperty(Property).GetValue(target));
+                values.Add(target.GetType().GetProperty(Property).GetValue(target, null));
             }
             return values;
         }
@@ -69,7 +69,7 @@ namespace Squid
         {
             for (int i = 0; i < Targets.Count; i++)
             {
-                Targets[i].GetType().GetProperty(Property).SetValue(Targets[i], values[i]);
+                Targets[i].GetType().GetProperty(Property).SetValue(Targets[i], values[i], null);
             }
         }
     }

@@ -22,6 +22,6 @@ namespace Squid
 
         public bool Visible { get; private set; }
 
-        public string Category { get; set; }
+        public string Category { get; private set; }
     }
 }

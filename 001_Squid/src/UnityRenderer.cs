@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Squid
@@ -9,11 +8,8 @@ namespace Squid
     /// </summary>
     public class UnityRenderer : ISquidRenderer
     {
-        private readonly Dictionary<string, Texture2D> textures = new Dictionary<string, Texture2D>();
-
         /// <summary>
-        /// The texture loaded from Resources under the name, kept once found; null for an empty
-        /// or unknown name.
+        /// The texture loaded from Resources under the name; null for an empty or unknown name.
         /// </summary>
         public Texture2D FindTexture(string name)
         {
@@ -22,17 +18,7 @@ namespace Squid
                 return null;
             }
 
-            Texture2D texture;
-            if (!textures.TryGetValue(name, out texture))
-            {
-                texture = Resources.Load(name) as Texture2D;
-                if (texture != null)
-                {
-                    textures.Add(name, texture);
-                }
-            }
-
-            return texture;
+            return Resources.Load(name) as Texture2D;
         }
 
         public void DrawTexture(string texture, int x, int y, int width, int height, UVCoords uv, int color)

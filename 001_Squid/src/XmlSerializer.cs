@@ -10,8 +10,8 @@ namespace Squid.Xml
 {
     /// <summary>
     /// Writes an object graph as XML and reads it back, by reflection over public read/write
-    /// properties (and the public fields of structs), passing over indexers, [Hidden] properties
-    /// and [Hidden] list items. A get-only property holding an IList (a container's Controls) is
+    /// properties (and the public fields of structs), passing over indexers and [Hidden]
+    /// properties. A get-only property holding an IList (a container's Controls) is
     /// written too and, on reading, filled through IList.Add on the existing list, so children get
     /// their Parent. An element whose value's type differs from the declared type carries a "type"
     /// attribute with the full type name; a null value carries null="true". Every Deserialize
@@ -48,22 +48,22 @@ namespace Squid.Xml
                 element.SetAttributeValue(TypeAttribute, type.FullName);
             }
 
-            if (value is IConvertible convertible)
+            if (value is IConvertible)
             {
                 // Strings, enums (by name), bool and numbers.
-                element.Value = convertible.ToString(CultureInfo.InvariantCulture);
+                element.Value = ((IConvertible)value).ToString(CultureInfo.InvariantCulture);
             }
-            else if (value is IDictionary dictionary)
+            else if (value is IDictionary)
             {
                 Type[] args = GenericArguments(type, typeof(IDictionary<,>));
-                foreach (DictionaryEntry entry in dictionary)
+                foreach (DictionaryEntry entry in (IDictionary)value)
                 {
                     element.Add(new XElement(ItemName, Write("Key", entry.Key, args[0]), Write("Value", entry.Value, args[1])));
                 }
             }
-            else if (value is IList list)
+            else if (value is IList)
             {
-                WriteItems(element, list, ItemType(type));
+                WriteItems(element, (IList)value, ItemType(type));
             }
             else
             {
@@ -79,10 +79,7 @@ namespace Squid.Xml
         {
             foreach (object item in list)
             {
-                if (item == null || !item.GetType().IsDefined(typeof(HiddenAttribute), true))
-                {
-                    element.Add(Write(ItemName, item, itemType));
-                }
+                element.Add(Write(ItemName, item, itemType));
             }
         }
 
@@ -105,7 +102,9 @@ namespace Squid.Xml
             }
 
             object value = Activator.CreateInstance(type, true);
-            if (value is IDictionary dictionary)
+            IDictionary dictionary = value as IDictionary;
+            IList list = value as IList;
+            if (dictionary != null)
             {
                 Type[] args = GenericArguments(type, typeof(IDictionary<,>));
                 foreach (XElement item in element.Elements())
@@ -113,7 +112,7 @@ namespace Squid.Xml
                     dictionary.Add(Read(item.Element("Key"), args[0]), Read(item.Element("Value"), args[1]));
                 }
             }
-            else if (value is IList list)
+            else if (list != null)
             {
                 ReadItems(element, list, ItemType(type));
             }
@@ -122,13 +121,13 @@ namespace Squid.Xml
                 List<MemberInfo> members = Members(type);
                 foreach (XElement child in element.Elements())
                 {
-                    // Members saved by an older version of a type and gone since are passed over.
                     MemberInfo member = members.Find(m => m.Name == child.Name.LocalName);
-                    if (member is PropertyInfo property && property.GetSetMethod() == null)
+                    PropertyInfo property = member as PropertyInfo;
+                    if (property != null && property.GetSetMethod() == null)
                     {
-                        ReadItems(child, (IList)property.GetValue(value), ItemType(property.PropertyType));
+                        ReadItems(child, (IList)property.GetValue(value, null), ItemType(property.PropertyType));
                     }
-                    else if (member != null)
+                    else
                     {
                         SetValue(member, value, Read(child, MemberType(member)));
                     }
@@ -148,7 +147,6 @@ namespace Squid.Xml
         /// <summary>
         /// The members saved for a type: public non-indexer properties that are not [Hidden] and
         /// either have a public setter or are get-only ILists, plus the public fields of structs.
-        /// A property hidden by a derived one ("new") is taken once, the derived one.
         /// </summary>
         private static List<MemberInfo> Members(Type type)
         {
@@ -159,7 +157,7 @@ namespace Squid.Xml
                     && property.GetIndexParameters().Length == 0
                     && !property.IsDefined(typeof(HiddenAttribute), true)
                     && (property.GetSetMethod() != null || typeof(IList).IsAssignableFrom(property.PropertyType));
-                if (saved && !members.Exists(m => m.Name == property.Name))
+                if (saved)
                 {
                     members.Add(property);
                 }
@@ -179,12 +177,12 @@ namespace Squid.Xml
 
         private static Type MemberType(MemberInfo member)
         {
-            return member is PropertyInfo property ? property.PropertyType : ((FieldInfo)member).FieldType;
+            return member is PropertyInfo ? ((PropertyInfo)member).PropertyType : ((FieldInfo)member).FieldType;
         }
 
         private static object GetValue(MemberInfo member, object target)
         {
-            return member is PropertyInfo property ? property.GetValue(target) : ((FieldInfo)member).GetValue(target);
+            return member is PropertyInfo ? ((PropertyInfo)member).GetValue(target, null) : ((FieldInfo)member).GetValue(target);
         }
 
         /// <summary>
@@ -192,9 +190,9 @@ namespace Squid.Xml
         /// </summary>
         private static void SetValue(MemberInfo member, object target, object value)
         {
-            if (member is PropertyInfo property)
+            if (member is PropertyInfo)
             {
-                property.SetValue(target, value);
+                ((PropertyInfo)member).SetValue(target, value, null);
             }
             else
             {
@@ -216,7 +214,10 @@ namespace Squid.Xml
                 }
             }
             Type[] args = new Type[definition.GetGenericArguments().Length];
-            Array.Fill(args, typeof(object));
+            for (int i = 0; i < args.Length; i++)
+            {
+                args[i] = typeof(object);
+            }
             return args;
         }
 

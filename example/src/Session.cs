@@ -50,9 +50,15 @@ namespace Squid.Example
             {
                 switch (words[0])
                 {
-                    case "menu": RunMenu(Arg(words, 1)); break;
-                    case "select": Selection.activeObject = Arg(words, 1) == "none" ? null : Asset(Arg(words, 1)); break;
-                    case "set": SetMember(Asset(Arg(words, 1)), Arg(words, 2), Arg(words, 3)); break;
+                    case "menu":
+                        RunMenu(Arg(words, 1));
+                        break;
+                    case "select":
+                        Selection.activeObject = Arg(words, 1) == "none" ? null : Asset(Arg(words, 1));
+                        break;
+                    case "set":
+                        SetMember(Asset(Arg(words, 1)), Arg(words, 2), Arg(words, 3));
+                        break;
                     case "texture":
                         AssetDatabase.CreateAsset(new Texture2D(int.Parse(Arg(words, 2)), int.Parse(Arg(words, 3)), TextureFormat.ARGB32, false), Arg(words, 1));
                         break;
@@ -75,7 +81,9 @@ namespace Squid.Example
                             output.WriteLine(why);
                         }
                         break;
-                    case "answer": EditorHost.DialogAnswer = Arg(words, 1) == "yes"; break;
+                    case "answer":
+                        EditorHost.DialogAnswer = Arg(words, 1) == "yes";
+                        break;
                     case "show":
                         foreach (GuiCall call in EditorHost.Record(Window(Arg(words, 1))))
                         {
@@ -87,7 +95,8 @@ namespace Squid.Example
                         UnityEngine.Object asset = Asset(Arg(words, 1));
                         output.WriteLine(asset.GetType().GetField("Xml").GetValue(asset));
                         break;
-                    default: throw new ArgumentException("unknown command: " + words[0]);
+                    default:
+                        throw new ArgumentException("unknown command: " + words[0]);
                 }
                 Passes(view, middle, words);
             }

@@ -32,7 +32,11 @@ namespace Squid.Editor
                 return;
             }
 
-            // Switching to another layout does not unsubscribe the previous one.
+            // Switching to another layout unsubscribes the previous one.
+            if (Target != null)
+            {
+                Target.UndoRedo.OnChanged -= UndoRedoOnChanged;
+            }
             Target = Selection.activeObject as SquidLayout;
             if (Target != null)
             {

@@ -15,8 +15,12 @@ namespace Squid.Editor
 				Debug.LogError("Stream is null: " + resourceName);
 			}
 			// The size given here is replaced by the image's own size once LoadImage succeeds.
+			// Without a stream the blank texture of the given size is returned.
 			Texture2D tex = new Texture2D(width, height, TextureFormat.ARGB32, false);
-			tex.LoadImage(GetByteResource(st));
+			if (st != null)
+			{
+				tex.LoadImage(GetByteResource(st));
+			}
 			if (tex == null)
 			{
 				Debug.LogError("Missing Dll resource: " + resourceName);

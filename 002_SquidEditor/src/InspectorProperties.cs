@@ -97,11 +97,12 @@ namespace Squid.Editor
 		}
 
 		/// <summary>
-		/// This overload leaves targets unset. FinalizeReflection and Snapshot both read
-		/// targets.Count and enumerate targets, so they need it set before they run.
+		/// This overload inspects no object: targets is set empty before FinalizeReflection and
+		/// Snapshot read targets.Count and enumerate targets.
 		/// </summary>
 		public InspectorProperties(Type type)
 		{
+			targets = new List<object>();
 			Reflect(type);
 			FinalizeReflection();
 		}

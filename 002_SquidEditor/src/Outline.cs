@@ -122,11 +122,11 @@ namespace Squid.Editor
             UE.GUI.SetNextControlName("scrollview");
             scroll = EditorGUILayout.BeginScrollView(scroll);
             FoldOut(Target.Desktop);
-            // SelectionChanged is never cleared here, so once a row has been clicked this call
-            // runs on every later OnGUI pass.
+            // SelectionChanged is cleared here, so this call runs once after a row is clicked.
             if (SelectionChanged)
             {
                 SquidEditor.BringTransformerToFront();
+                SelectionChanged = false;
             }
             EditorGUILayout.EndScrollView();
 

@@ -77,8 +77,8 @@ namespace Squid.Editor
 
         void OnEnable()
         {
-            // In play mode the asset is neither loaded nor edited; OnInspectorGUI falls back to
-            // the default inspector.
+            // In play mode, or when the selection is no skin, the asset is neither loaded nor
+            // edited; OnInspectorGUI falls back to the default inspector.
             if(EditorApplication.isPlaying)
                 return;
 
@@ -115,7 +115,7 @@ namespace Squid.Editor
 
         public override void OnInspectorGUI()
         {
-            if(EditorApplication.isPlaying)
+            if(EditorApplication.isPlaying || skinAsset == null)
             {
                 base.OnInspectorGUI();
                 return;
@@ -201,7 +201,7 @@ namespace Squid.Editor
                 if (SingleExpand)
                 {
                     // In single expand mode only the style in ExpandedStyle opens, so opening
-                    // another one closes the previous.
+                    // another one closes the previous, and closing it leaves none open.
                     show = ExpandedStyle == style;
 
                     show = EditorGUI.Foldout( rect, show, key,EditorStyles.foldout);
@@ -209,6 +209,10 @@ namespace Squid.Editor
                     if(show)
                     {
                         ExpandedStyle = style;
+                    }
+                    else if(ExpandedStyle == style)
+                    {
+                        ExpandedStyle = null;
                     }
                 }
                 else
@@ -349,6 +353,10 @@ namespace Squid.Editor
                 if (show)
                 {
                     ExpandedState = style; ;
+                }
+                else if (ExpandedState == style)
+                {
+                    ExpandedState = null;
                 }
             }
             else

@@ -203,7 +203,7 @@ namespace Squid.Editor
         [MenuItem("Squid/Paste %&v", true, 2)]
         private static bool ValidatePaste()
         {
-            return ClipboardXml != null && ClipboardXml != "";
+            return SelectedLayout != null && ClipboardXml != null && ClipboardXml != "";
         }
 
         [MenuItem("Squid/Delete %Del", false, 52)]
@@ -336,6 +336,11 @@ namespace Squid.Editor
         /// </summary>
         private void OnSelectionChange()
         {
+            // The selected controls belong to the layout shown until now, so nothing stays
+            // selected whatever is selected next.
+            Selection.Clear();
+            ChangeSelection();
+
             // Unsubscribe
             if (UnityEditor.Selection.activeObject == null)
             {
@@ -348,6 +353,9 @@ namespace Squid.Editor
                 Desktop = null;
                 return;
             }
+
+            if (SelectedLayout != null)
+                SelectedLayout.UndoRedo.OnChanged -= UndoRedoOnChanged;
 
             SelectedLayout = UnityEditor.Selection.activeObject as SquidLayout;
             SelectedSkin = UnityEditor.Selection.activeObject as SquidSkin;
@@ -408,9 +416,6 @@ namespace Squid.Editor
             {
                 SelectedLayout.Deserialize();
                 Desktop = SelectedLayout.Desktop;
-                // The controls read back are new, so nothing of the old desktop stays selected.
-                Selection.Clear();
-                ChangeSelection();
 
                 if (SelectedLayout.Skin != null)
                     Skin = SelectedLayout.Skin.GetInstance();
@@ -552,10 +557,11 @@ namespace Squid.Editor
             // 16 × 16.
             EditorGUIUtility.SetIconSize(new Vector2(16, 16));
 
-            if (GUILayout.Button(new GUIContent(Icons["Undo"], "Undo"), iconStyle, width_icon))
+            // The buttons ask the menu items' validators first, as the menu does.
+            if (GUILayout.Button(new GUIContent(Icons["Undo"], "Undo"), iconStyle, width_icon) && ValidateUndo())
                 Undo();
 
-            if (GUILayout.Button(new GUIContent(Icons["Redo"], "Redo"), iconStyle, width_icon))
+            if (GUILayout.Button(new GUIContent(Icons["Redo"], "Redo"), iconStyle, width_icon) && ValidateRedo())
                 Redo();
 
             if (GUILayout.Button(new GUIContent(Icons["Save"], "Save"), iconStyle, width_icon))
@@ -879,6 +885,7 @@ namespace Squid.Editor
         {
             int controlID = GUIUtility.GetControlID(FocusType.Passive);
             EventType eventType = Event.current.type;
+            mousePosition = Event.current.mousePosition;
 
             switch (eventType)
             {

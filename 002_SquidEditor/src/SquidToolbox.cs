@@ -91,6 +91,10 @@ namespace Squid.Editor
 
         void OnGUI()
         {
+            // A press lets go of the item picked before; DragButton picks the one under it again.
+            if(Event.current.type == EventType.mouseDown)
+                DraggedType = null;
+
             if(searchStyle == null)
             {
                 // Styles are built lazily inside OnGUI because the built-in skins are only safe to

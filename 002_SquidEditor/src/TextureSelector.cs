@@ -152,9 +152,17 @@ public class TextureSelector : EditorWindow
             if (TempTexture != (GuiHost.Renderer as UnityRenderer).FindTexture(Style.Texture))
             {
                 // A texture picked here is stored by its Resources-relative name, as TypeWrapper
-                // stores it: "Assets/UI/Resources/Skins/btn.png" becomes "Skins/btn".
-                Style.Texture = System.IO.Path.ChangeExtension(AssetDatabase.GetAssetPath(TempTexture), null);
-                Style.Texture = Style.Texture.Substring(Style.Texture.IndexOf("Resources")).Replace("Resources/", "");
+                // stores it: "Assets/UI/Resources/Skins/btn.png" becomes "Skins/btn". One outside
+                // any Resources folder cannot be loaded by name: the pick is dropped, and the field
+                // shows the style's texture again on the next pass.
+                string texturePath = System.IO.Path.ChangeExtension(AssetDatabase.GetAssetPath(TempTexture), null);
+                int resourceIndex = texturePath.IndexOf("Resources");
+                if (resourceIndex < 0)
+                {
+                    TempTexture = (GuiHost.Renderer as UnityRenderer).FindTexture(Style.Texture);
+                    return;
+                }
+                Style.Texture = texturePath.Substring(resourceIndex).Replace("Resources/", "");
             }
             // Clamped to the texture size inclusive, so X2 equal to width maps to U 1.0.
             X1 = Mathf.Clamp(X1, 0, TempTexture.width);
@@ -278,10 +286,9 @@ public class TextureSelector : EditorWindow
             DragV2 = vBottomGrab.Contains(Event.current.mousePosition) && Event.current.type == EventType.MouseDown;
 		}		
 		
-        // Fixed offset of the texture area in window space, used to turn the mouse position into
-        // texture pixels at the current zoom.
-        var theRect = new Rect(193, 10, position.width - 5, position.height - 25);
-        var mousePos = (Event.current.mousePosition - new Vector2(theRect.x, theRect.y)) / zoom;
+        // Inside the scroll view the mouse position is in the texture area's own coordinates, as
+        // the grab zones are, so dividing by the zoom gives texture pixels.
+        var mousePos = Event.current.mousePosition / zoom;
 
 		if (DragU2)
 		{
@@ -364,6 +371,17 @@ public class TextureSelector : EditorWindow
 		EditorGUILayout.EndVertical();
 	}
 	
+	/// <summary>
+	/// Frees the background texture that Initialize made for this window.
+	/// </summary>
+	void OnDestroy()
+	{
+		if (Background != null)
+		{
+			DestroyImmediate(Background);
+		}
+	}
+
 	/// <summary>
 	/// Keeps the view redrawn while the window lacks focus.
 	/// </summary>

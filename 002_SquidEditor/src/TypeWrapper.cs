@@ -310,11 +310,15 @@ namespace Squid.Editor
                                             // Converts the asset path into a Resources-relative
                                             // name without an extension. For example,
                                             // "Assets/UI/Resources/Skins/btn.png" becomes
-                                            // "Skins/btn".
-                                            style.Texture = AssetDatabase.GetAssetPath(newTexture);
-                                            style.Texture = Path.ChangeExtension(style.Texture, null);
-                                            int resourceIndex = style.Texture.IndexOf("Resources");
-                                            style.Texture = style.Texture.Substring(resourceIndex, style.Texture.Length - resourceIndex).Replace("Resources/", "");
+                                            // "Skins/btn". A texture outside any Resources folder
+                                            // cannot be loaded by name, so the style keeps its own.
+                                            string texturePath = AssetDatabase.GetAssetPath(newTexture);
+                                            texturePath = Path.ChangeExtension(texturePath, null);
+                                            int resourceIndex = texturePath.IndexOf("Resources");
+                                            if (resourceIndex >= 0)
+                                            {
+                                                style.Texture = texturePath.Substring(resourceIndex, texturePath.Length - resourceIndex).Replace("Resources/", "");
+                                            }
                                         }
                                         else
                                         {

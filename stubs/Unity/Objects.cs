@@ -17,6 +17,13 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>
+        /// No native object stands behind this one, so there is nothing to free.
+        /// </summary>
+        public static void DestroyImmediate(Object obj)
+        {
+        }
+
         internal static void Send(object target, string method)
         {
             BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;

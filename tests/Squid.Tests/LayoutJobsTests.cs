@@ -182,6 +182,17 @@ namespace Squid.Tests
             Assert.Null(a.Parent);
             e.Run("click SquidEditor Redo");
             Assert.Same(layout.Desktop, a.Parent);
+
+            // With a skin or nothing selected, the toolbar's Undo and Redo do nothing, and no
+            // control of the layout stays selected for the menu.
+            e.Run("event SquidEditor mousedown 150 150", "event SquidEditor mouseup 150 150", "menu Squid/Copy",
+                "select \"" + AssetDatabase.GetAssetPath(layout.Skin) + "\"");
+            Assert.Equal("", e.Answer("click SquidEditor Undo"));
+            Assert.Same(layout.Desktop, a.Parent);
+            Assert.Equal("disabled", e.Answer("menu Squid/Delete"));
+            Assert.Equal("disabled", e.Answer("menu Squid/Paste"));
+            e.Run("select none");
+            Assert.Equal("", e.Answer("click SquidEditor Redo"));
         }
 
         [Fact]
@@ -239,6 +250,12 @@ namespace Squid.Tests
             labels = e.Drawn("SquidToolbox").ConvertAll(c => c.Label);
             Assert.Contains("Button", labels);
             Assert.Contains("Frame", labels);
+
+            // A press away from the items lets go of the one picked before: a drag there starts
+            // nothing.
+            e.Run("event SquidToolbox mousedown @Button", "event SquidToolbox mouseup @Button",
+                "event SquidToolbox mousedown 100 300", "event SquidToolbox mousedrag 100 310");
+            Assert.NotEqual(typeof(Button), DragAndDrop.GetGenericData("squid_type"));
         }
 
         [Fact]
@@ -313,6 +330,9 @@ namespace Squid.Tests
             e.Run("type SquidInspector Style frame");
             Assert.Equal("frame", a.Style);
             Assert.Equal("frame", b.Style);
+
+            // An inspector of a type alone inspects no object, so it lists no property.
+            Assert.Empty(new InspectorProperties(typeof(Button)).Categories);
         }
 
         private static DockStyle? forcedDock;

@@ -92,6 +92,19 @@ namespace Squid.Tests
         }
 
         [Fact]
+        public void SingleExpandOpensOneStyleAndOneStateThatClose()
+        {
+            e.NewSkin();
+            e.Run("click Inspector \"Generate Default\"", "click Inspector \"Single expand\"", "click Inspector button", "click Inspector Default");
+            Assert.Contains(e.Drawn("Inspector"), c => c.Label == "Opacity");
+            e.Run("click Inspector Default");
+            Assert.DoesNotContain(e.Drawn("Inspector"), c => c.Label == "Opacity");
+            e.Run("click Inspector button");
+            Assert.DoesNotContain(e.Drawn("Inspector"), c => c.Label == "Default");
+            e.Run("click Inspector \"Single expand\"");
+        }
+
+        [Fact]
         public void StateColourOpacityAndUVsAreEdited()
         {
             // No editor window is open: the texture rows find the renderer all the same.
@@ -132,7 +145,16 @@ namespace Squid.Tests
             Assert.Equal(0.5f, style.TextureUV.V2);
             Assert.Equal("Skins/btn", style.Texture);
 
-            e.Run("click Inspector Styles#3", "type TextureSelector ObjectField \"Assets/UI/Resources/Skins/knob.png\"", "type TextureSelector px#1 32");
+            // An edge is dragged where the mouse is in the texture area; a texture outside any
+            // Resources folder is not taken, here or in the inspector.
+            e.Run("texture \"Assets/UI/Other/far.png\" 32 32", "click Inspector Styles#3", "event TextureSelector mousedown 256 30",
+                "event TextureSelector mousedrag 200 30", "event TextureSelector mouseup 200 30");
+            Assert.Equal(200f / 256, style.TextureUV.U2);
+            e.Run("type TextureSelector ObjectField \"Assets/UI/Other/far.png\"", "type Inspector Texture \"Assets/UI/Other/far.png\"");
+            Assert.Equal("Skins/btn", style.Texture);
+            Assert.Equal("btn", e.Drawn("TextureSelector").Find(c => c.Kind == "ObjectField").Value);
+
+            e.Run("type TextureSelector ObjectField \"Assets/UI/Resources/Skins/knob.png\"", "type TextureSelector px#1 32");
             Assert.Equal("Skins/knob", style.Texture);
             Assert.Equal(0.5f, style.TextureUV.U1);
 

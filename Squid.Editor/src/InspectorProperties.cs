@@ -268,10 +268,10 @@ namespace Squid.Editor
 						foreach (PropertyProxy property in category.Properties)
 						{
 							int name = property.Property.PropertyType.Name.GetHashCode();
-							// valueChanged is true only while every target holds an equal value.
+							// allEqual is true only while every target holds an equal value.
 							// When values differ, lastValue is the value of the last target
 							// compared.
-							bool valueChanged = true;
+							bool allEqual = true;
 							object lastValue = null;
 							int i = 0;
 							foreach (object target in targets)
@@ -283,7 +283,7 @@ namespace Squid.Editor
 								{
 									if (!object.Equals(value, lastValue))
 									{
-										valueChanged = false;
+										allEqual = false;
 										break;
 									}
 								}
@@ -301,7 +301,7 @@ namespace Squid.Editor
 								// Both branches behave the same. A differing result is written to
 								// every target, so a mixed selection is unified to the edited
 								// value.
-								if (valueChanged)
+								if (allEqual)
 								{
 									if (!object.Equals(lastValue, result))
 									{
@@ -395,7 +395,7 @@ namespace Squid.Editor
 					i++;
 				}
 
-				int result = EditorGUILayout.IntPopup(proxy.Name, (int)value, names, values);
+				int result = EditorGUILayout.IntPopup(proxy.Name, value, names, values);
 				if (result != value) ImmediateUndo = true;
 
 				return result;
@@ -463,7 +463,7 @@ namespace Squid.Editor
 					if (tindex != selectionIndex) ImmediateUndo = true;
 					if (tindex > -1)
 					{
-						Style style = GuiHost.GetStyle(SquidInspector.StyleSelection[tindex]);
+						GuiHost.GetStyle(SquidInspector.StyleSelection[tindex]);
 						selectionIndex = tindex;
 						result = SquidInspector.StyleSelection[tindex];
 					}

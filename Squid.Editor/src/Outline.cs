@@ -29,8 +29,8 @@ namespace Squid.Editor
 
             // Removing before adding keeps exactly one subscription when OnEnable runs again, for
             // example after a script reload, so the handler never fires twice.
-            SquidEditor.SelectionChanged -= new EventHandler(SquidLayoutEditor_SelectionChanged);
-            SquidEditor.SelectionChanged += new EventHandler(SquidLayoutEditor_SelectionChanged);
+            SquidEditor.SelectionChanged -= new EventHandler(SquidEditor_SelectionChanged);
+            SquidEditor.SelectionChanged += new EventHandler(SquidEditor_SelectionChanged);
 
             // Picks up whatever asset is already selected when the window opens, instead of
             // waiting for the next selection change.
@@ -154,13 +154,13 @@ namespace Squid.Editor
                             // "squid_type" carries a control Type dragged in to create a new
                             // control, and "squid_control" carries an existing control being
                             // moved. The type is checked first.
-                            var tmp = DragAndDrop.GetGenericData("squid_type");
+                            var data = DragAndDrop.GetGenericData("squid_type");
 
-                            if (tmp != null)
+                            if (data != null)
                             {
                                 // The Type must have a public parameterless constructor and derive
                                 // from Control, or this line throws.
-                                var newControl = (Control)Activator.CreateInstance(tmp as Type);
+                                var newControl = (Control)Activator.CreateInstance(data as Type);
                                 newControl.Size = new Point(100, 100);
                                 newControl.Style = "button";
                                 // The control is parented before the undo record is made, so the
@@ -172,11 +172,11 @@ namespace Squid.Editor
                             }
                             else
                             {
-                                tmp = DragAndDrop.GetGenericData("squid_control");
+                                data = DragAndDrop.GetGenericData("squid_control");
 
-                                if (tmp != null)
+                                if (data != null)
                                 {
-                                    var control = tmp as Control;
+                                    var control = data as Control;
                                     // Dropping a control onto itself or onto one of its own
                                     // descendants would create a cycle in the tree, so such drops
                                     // are ignored.
@@ -466,7 +466,7 @@ namespace Squid.Editor
         /// Expands every ancestor of each selected control so the selection shows in the tree. With
         /// several selected, focus goes to the last one's row.
         /// </summary>
-        private static void SquidLayoutEditor_SelectionChanged(object sender, EventArgs e)
+        private static void SquidEditor_SelectionChanged(object sender, EventArgs e)
         {
             BackSelected = true;
             foreach (var item in SquidEditor.Selection)

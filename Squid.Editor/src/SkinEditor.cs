@@ -228,7 +228,7 @@ namespace Squid.Editor
 					InfoBit info = new InfoBit();
 					info.style = style;
 					info.key = key;
-					menu.AddItem(new GUIContent("Copy Style"), false, SetNewStatus, info);
+					menu.AddItem(new GUIContent("Copy Style"), false, CopyStyle, info);
 					if(Clipboard is ControlStyle)
 					{
 						// The delegate is built at most once per row and takes the style in this
@@ -305,7 +305,7 @@ namespace Squid.Editor
 			}
 		}
 		
-		private void SetNewStatus(object data)
+		private void CopyStyle(object data)
 		{
 			InfoBit p = (InfoBit)data;
 			// A copy is stored so later edits to the source style do not change the clipboard.
@@ -352,7 +352,7 @@ namespace Squid.Editor
 
                 if (show)
                 {
-                    ExpandedState = style; ;
+                    ExpandedState = style;
                 }
                 else if (ExpandedState == style)
                 {

@@ -34,7 +34,7 @@ namespace Squid.Editor
         #endregion
 
         private bool MouseDown;
-        private Point MousePosition;
+        private Point DownPosition;
         private Control DownControl;
         private bool ModKeyDown;
         private static bool pendingDrop;
@@ -495,9 +495,9 @@ namespace Squid.Editor
             protected override void Update()
             {
                 Style = SelectedStyle;
-                Point half = Parent.Size / 5;
-                half += new Point(-8, 0);
-                Size = new Point(half.x, Size.y);
+                Point newSize = Parent.Size / 5;
+                newSize += new Point(-8, 0);
+                Size = new Point(newSize.x, Size.y);
             }
 
             protected override void LateUpdate()
@@ -739,7 +739,7 @@ namespace Squid.Editor
 
                 // Squid takes elapsed time in milliseconds, while Unity gives seconds.
                 GuiHost.TimeElapsed = Time.deltaTime * 1000f;
-                GuiHost.SetMouse((int)mousePosition.x, (int)mousePosition.y, (int)(Input.GetAxis("Mouse ScrollWheel") * 2f));
+                GuiHost.SetMouse((int)mousePosition.x, (int)mousePosition.y, (int)(Input.GetAxis(MouseWheelAxis) * 2f));
                 GuiHost.SetButton(0, MouseDown);
 
                 // Design mode is set on every repaint. The skin view turns it off, so the layout
@@ -771,8 +771,8 @@ namespace Squid.Editor
                         // The press point and the release point are put in order, so the rectangle
                         // is valid whichever way the user dragged. For example, a press at (50,
                         // 80) and a release at (10, 20) give p1 = (10, 20) and p2 = (50, 80).
-                        var p1 = new Point(Math.Min(MousePosition.x, GuiHost.MousePosition.x), Math.Min(MousePosition.y, GuiHost.MousePosition.y));
-                        var p2 = new Point(Math.Max(MousePosition.x, GuiHost.MousePosition.x), Math.Max(MousePosition.y, GuiHost.MousePosition.y));
+                        var p1 = new Point(Math.Min(DownPosition.x, GuiHost.MousePosition.x), Math.Min(DownPosition.y, GuiHost.MousePosition.y));
+                        var p2 = new Point(Math.Max(DownPosition.x, GuiHost.MousePosition.x), Math.Max(DownPosition.y, GuiHost.MousePosition.y));
 
                         if (DownControl is IControlContainer)
                         {
@@ -804,8 +804,8 @@ namespace Squid.Editor
             {
                 if (Handle == null)
                 {
-                    Point p1 = new Point(Math.Min(MousePosition.x, GuiHost.MousePosition.x), Math.Min(MousePosition.y, GuiHost.MousePosition.y));
-                    Point p2 = new Point(Math.Max(MousePosition.x, GuiHost.MousePosition.x), Math.Max(MousePosition.y, GuiHost.MousePosition.y));
+                    Point p1 = new Point(Math.Min(DownPosition.x, GuiHost.MousePosition.x), Math.Min(DownPosition.y, GuiHost.MousePosition.y));
+                    Point p2 = new Point(Math.Max(DownPosition.x, GuiHost.MousePosition.x), Math.Max(DownPosition.y, GuiHost.MousePosition.y));
 
                     SelectionRect.Position = p1;
                     SelectionRect.Size = p2 - p1;
@@ -817,7 +817,7 @@ namespace Squid.Editor
             }
             else if (eventType == EventType.Repaint && GuiHost.MouseButton(0) == ButtonState.Pressed)
             {
-                MousePosition = GuiHost.MousePosition;
+                DownPosition = GuiHost.MousePosition;
 
                 // A press first tries the transform tool's handles. Only when no handle is hit
                 // does the click fall through to picking a layout control.
@@ -910,7 +910,7 @@ namespace Squid.Editor
                 // The asset's Skin, which Generate Default replaces and the inspector edits.
                 GuiHost.SetSkin(SelectedSkin.Skin);
                 GuiHost.TimeElapsed = Time.deltaTime * 1000f;
-                GuiHost.SetMouse((int)mousePosition.x, (int)mousePosition.y, (int)(Input.GetAxis("Mouse ScrollWheel") * 2f));
+                GuiHost.SetMouse((int)mousePosition.x, (int)mousePosition.y, (int)(Input.GetAxis(MouseWheelAxis) * 2f));
                 GuiHost.SetButton(0, MouseDown);
 
                 // The preview runs with design mode off, so buttons react to the pointer as they

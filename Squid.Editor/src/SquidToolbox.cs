@@ -30,7 +30,7 @@ namespace Squid.Editor
         /// Category name mapped to the control types in that category, sorted by name; rebuilt on
         /// every OnEnable.
         /// </summary>
-        static Dictionary<string, List<Type>> tt = new Dictionary<string, List<Type>>();
+        static Dictionary<string, List<Type>> typesByCategory = new Dictionary<string, List<Type>>();
 
         [MenuItem("Squid/Toolbox", false, 110)]
         static void Init()
@@ -49,7 +49,7 @@ namespace Squid.Editor
             Reflector.RegisterAssemblies(assemblies);
 
             var types = Reflector.GetTypes<Control>();
-            tt = new Dictionary<string, List<Type>>();
+            typesByCategory = new Dictionary<string, List<Type>>();
 
             foreach(var type in types)
             {
@@ -72,16 +72,16 @@ namespace Squid.Editor
                             cat = "Custom";
 
 
-                        if(!tt.ContainsKey(cat))
+                        if(!typesByCategory.ContainsKey(cat))
                         {
-                            tt.Add(cat, new List<Type>());
+                            typesByCategory.Add(cat, new List<Type>());
                         }
-                        tt[cat].Add(type);
+                        typesByCategory[cat].Add(type);
                     }
                 }
             }
 
-            foreach(var item in tt.Values)
+            foreach(var item in typesByCategory.Values)
             {
                 // Sorted by type name so the order within a category does not depend on assembly
                 // load order.
@@ -115,15 +115,15 @@ namespace Squid.Editor
 
             scroll = EditorGUILayout.BeginScrollView(scroll);
 
-            foreach(var k in tt.Keys)
+            foreach(var category in typesByCategory.Keys)
             {
                 // Only the types whose name holds the search text are listed, case ignored, and a
                 // category with none of them is left out.
-                var found = tt[k].FindAll(t => t.Name.IndexOf(searchString, StringComparison.OrdinalIgnoreCase) >= 0);
+                var found = typesByCategory[category].FindAll(t => t.Name.IndexOf(searchString, StringComparison.OrdinalIgnoreCase) >= 0);
                 if(found.Count == 0)
                     continue;
 
-                GUILayout.Label(k, EditorStyles.boldLabel);
+                GUILayout.Label(category, EditorStyles.boldLabel);
                 // Indent is raised by two here and lowered by two below; the counts must stay
                 // paired.
                 EditorGUI.indentLevel ++;

@@ -278,13 +278,13 @@ namespace Squid.Editor
                                 UVCoords val = (UVCoords)value;
                                 EditorGUI.indentLevel--;
 
-                                Rect zero = EditorGUILayout.BeginHorizontal();
-                                zero.width -= 32;
+                                Rect rect = EditorGUILayout.BeginHorizontal();
+                                rect.width -= 32;
                                 // The header text reads Style.Texture before the null check below.
                                 // This branch expects target to be a Style.
                                 string tex = (target as Style).Texture;
                                 tex = string.IsNullOrEmpty(tex) ? "none" : tex;
-                                proxy.Expanded = EditorGUI.Foldout(zero, proxy.Expanded, "Texture (" + tex + ")", EditorStyles.foldout);
+                                proxy.Expanded = EditorGUI.Foldout(rect, proxy.Expanded, "Texture (" + tex + ")", EditorStyles.foldout);
                                 GUILayout.FlexibleSpace();
                                 Style style = target as Style;
                                 if (style == null) return;
@@ -364,7 +364,7 @@ namespace Squid.Editor
                                 // The popup shows the member names, while the chosen int value is
                                 // what gets stored. Duplicate enum values map to the first
                                 // matching entry.
-                                int newVal = EditorGUILayout.IntPopup(name, (int)val, names, values);
+                                int newVal = EditorGUILayout.IntPopup(name, val, names, values);
                                 if (newVal != val)
                                 {
                                     proxy.SetValue(target, newVal);

@@ -267,7 +267,7 @@ namespace Squid.Editor
 					{
 						foreach (PropertyProxy property in category.Properties)
 						{
-							int name = property.Property.PropertyType.Name.GetHashCode();
+							int hash = property.Property.PropertyType.Name.GetHashCode();
 							// allEqual is true only while every target holds an equal value.
 							// When values differ, lastValue is the value of the last target
 							// compared.
@@ -293,11 +293,11 @@ namespace Squid.Editor
 
 							object result = lastValue;
 
-							if (delegates.ContainsKey(name))
+							if (delegates.ContainsKey(hash))
 							{
 								// The registered delegate itself is invoked, so a handler may be
 								// static, an instance method or a lambda.
-								result = delegates[name].DynamicInvoke(property, lastValue);
+								result = delegates[hash].DynamicInvoke(property, lastValue);
 								// Both branches behave the same. A differing result is written to
 								// every target, so a mixed selection is unified to the edited
 								// value.
